@@ -1,0 +1,75 @@
+// The start program: stands in for Unity's player. It registers the scene builders, loads scene 0
+// and runs the commands read from standard input, one a line (see README.md).
+using System;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Host
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            Scenes.RegisterAll();
+            Application.dataPath = Path.Combine(AppContext.BaseDirectory, "Data");
+            PlayerLoop.LoadScene(0);
+            Driver.Wait(0.5f);
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                line = line.Trim();
+                if (line.Length == 0 || line.StartsWith("#")) continue;
+                if (line == "quit") break;
+                try
+                {
+                    Run(line);
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine("error: " + e.Message);
+                }
+            }
+            return 0;
+        }
+
+        static void Run(string line)
+        {
+            int sp = line.IndexOf(' ');
+            string cmd = sp < 0 ? line : line.Substring(0, sp);
+            string rest = sp < 0 ? "" : line.Substring(sp + 1).Trim();
+            string[] a = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            switch (cmd)
+            {
+                case "tap":
+                    Driver.Tap(F(a[0]), F(a[1]));
+                    break;
+                case "rtap":
+                    Driver.Tap(F(a[0]), F(a[1]), 1);
+                    break;
+                case "drag":
+                    Driver.Drag(F(a[0]), F(a[1]), F(a[2]), F(a[3]));
+                    break;
+                case "click":
+                    if (!Driver.Click(rest)) Console.WriteLine("not clickable: " + rest);
+                    break;
+                case "wait":
+                    Driver.Wait(F(a[0]));
+                    break;
+                case "show":
+                    Console.Write(Driver.Show(rest));
+                    break;
+                case "scene":
+                    SceneManager.LoadScene(rest);
+                    Driver.Wait(0.5f);
+                    break;
+                default:
+                    Console.WriteLine("unknown command: " + cmd);
+                    break;
+            }
+        }
+
+        static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+    }
+}

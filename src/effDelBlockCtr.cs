@@ -1,0 +1,5 @@
+/// <summary>
+/// Plays its one animation and hides when it completes, as smokeCtr does.
+/// </summary>
+public class effDelBlockCtr : smokeCtr {
+}

@@ -1,0 +1,199 @@
+// Stand-in for UnityEngine's runtime services and plain components: Time, Input (mouse set by the
+// host), Camera (screen and world units are one), Screen, Application, PlayerPrefs (in memory),
+// Debug, WaitForSeconds, assets (TextAsset, Sprite, AudioClip) as named placeholders, renderers,
+// Animator, AudioSource, BoxCollider2D with Physics2D.OverlapPoint, LayerMask and Social (no
+// signed-in player: every ReportScore fails).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public static class Time
+    {
+        public static float deltaTime { get; internal set; }
+        public static float time => (float)PlayerLoop.time;
+    }
+
+    public static class Input
+    {
+        static readonly bool[] held = new bool[3], down = new bool[3], up = new bool[3];
+
+        public static Vector3 mousePosition { get; set; }
+
+        public static bool GetMouseButtonDown(int button) => down[button];
+        public static bool GetMouseButtonUp(int button) => up[button];
+        public static bool GetMouseButton(int button) => held[button];
+
+        /// <summary>Host side: presses or releases a button; the next frame sees the change.</summary>
+        public static void SetMouseButton(int button, bool pressed)
+        {
+            if (pressed && !held[button]) down[button] = true;
+            if (!pressed && held[button]) up[button] = true;
+            held[button] = pressed;
+        }
+
+        internal static void EndFrame()
+        {
+            Array.Clear(down);
+            Array.Clear(up);
+        }
+
+        internal static void Reset()
+        {
+            EndFrame();
+            Array.Clear(held);
+            mousePosition = Vector3.zero;
+        }
+    }
+
+    public class Camera : Behaviour
+    {
+        public static Camera main { get; } = new Camera();
+
+        public Vector3 ScreenToWorldPoint(Vector3 position) => position;
+    }
+
+    public static class Screen
+    {
+        public static int width { get; set; } = 1080;
+        public static int height { get; set; } = 1920;
+    }
+
+    public static class Application
+    {
+        public static string dataPath { get; set; } = AppContext.BaseDirectory;
+    }
+
+    public static class PlayerPrefs
+    {
+        static readonly Dictionary<string, object> values = new Dictionary<string, object>();
+
+        public static bool HasKey(string key) => values.ContainsKey(key);
+        public static int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
+        public static void SetInt(string key, int value) => values[key] = value;
+        public static string GetString(string key, string defaultValue = "") => values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
+        public static void SetString(string key, string value) => values[key] = value;
+        public static void DeleteAll() => values.Clear();
+    }
+
+    public static class Debug
+    {
+        public static void Log(object message) => Console.WriteLine(message);
+    }
+
+    public class WaitForSeconds
+    {
+        internal readonly float seconds;
+
+        public WaitForSeconds(float seconds) { this.seconds = seconds; }
+    }
+
+    public class TextAsset : Object
+    {
+        public TextAsset(string text) { this.text = text; }
+
+        public string text { get; }
+        public override string ToString() => text;
+    }
+
+    /// <summary>Art placeholder: a named sprite with no pixels.</summary>
+    public class Sprite : Object
+    {
+        public Sprite(string name) { this.name = name; }
+    }
+
+    /// <summary>Sound placeholder: a named clip with no samples.</summary>
+    public class AudioClip : Object
+    {
+        public AudioClip(string name) { this.name = name; }
+    }
+
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        public bool loop;
+
+        public bool isPlaying { get; private set; }
+        public void Play() => isPlaying = true;
+        public void Stop() => isPlaying = false;
+        public void PlayOneShot(AudioClip clip) { }
+    }
+
+    public class Renderer : Component
+    {
+        public bool enabled = true;
+        public int sortingOrder;
+    }
+
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite;
+        public Color color = Color.white;
+    }
+
+    public class MeshRenderer : Renderer { }
+
+    public class Animator : Behaviour
+    {
+        readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+
+        public void SetBool(string name, bool value) => parameters[name] = value;
+        public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && v is bool b && b;
+        public void SetInteger(string name, int value) => parameters[name] = value;
+        public int GetInteger(string name) => parameters.TryGetValue(name, out object v) && v is int i ? i : 0;
+    }
+
+    public class Collider2D : Behaviour { }
+
+    public class BoxCollider2D : Collider2D
+    {
+        public Vector2 size = new Vector2(1, 1);
+
+        internal bool Contains(Vector2 point)
+        {
+            Vector3 c = transform.position, s = transform.lossyScale;
+            return Math.Abs(point.x - c.x) <= Math.Abs(size.x * s.x) / 2 && Math.Abs(point.y - c.y) <= Math.Abs(size.y * s.y) / 2;
+        }
+    }
+
+    public static class Physics2D
+    {
+        /// <summary>The collider on one of the mask's layers at the point; where several are, the
+        /// one drawn last (latest in the hierarchy).</summary>
+        public static Collider2D OverlapPoint(Vector2 point, int layerMask)
+        {
+            Collider2D hit = null;
+            foreach (Collider2D c in PlayerLoop.Colliders())
+            {
+                if ((layerMask & (1 << c.gameObject.layer)) != 0 && c is BoxCollider2D box && box.Contains(point)) hit = c;
+            }
+            return hit;
+        }
+    }
+
+    /// <summary>Layer names get numbers as they are first asked for; "Default" is 0.</summary>
+    public static class LayerMask
+    {
+        static readonly List<string> names = new List<string> { "Default" };
+
+        public static int NameToLayer(string layerName)
+        {
+            if (!names.Contains(layerName)) names.Add(layerName);
+            return names.IndexOf(layerName);
+        }
+
+        public static string LayerToName(int layer) => layer < names.Count ? names[layer] : "";
+        public static int GetMask(params string[] layerNames)
+        {
+            int mask = 0;
+            foreach (string n in layerNames) mask |= 1 << NameToLayer(n);
+            return mask;
+        }
+    }
+
+    /// <summary>The leaderboard service with no signed-in player: every report fails.</summary>
+    public static class Social
+    {
+        public static void ReportScore(long score, string board, Action<bool> callback) => callback(false);
+    }
+}

@@ -1,0 +1,51 @@
+// Test helper: a fresh world for each test, loaded through the host's scene builders.
+using System;
+using System.IO;
+using Host;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    public static class Play
+    {
+        /// <summary>Empties the world and PlayerPrefs, points Application.dataPath at a fresh
+        /// copy of the shipped data, loads scene 0 and runs until the menu is up.</summary>
+        public static void Start()
+        {
+            PlayerLoop.Reset();
+            GameLoad.lok = GameLoad.Act = GameLoad.stMove = GameLoad.onPlay = GameLoad.useIt = false;
+            Scenes.RegisterAll();
+            string data = Path.Combine(Path.GetTempPath(), "blockgame-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(data);
+            string shipped = Path.Combine(AppContext.BaseDirectory, "Data");
+            if (Directory.Exists(shipped))
+            {
+                foreach (string f in Directory.GetFiles(shipped)) File.Copy(f, Path.Combine(data, Path.GetFileName(f)));
+            }
+            Application.dataPath = data;
+            PlayerLoop.LoadScene(0);
+            Driver.Wait(0.5f);
+        }
+
+        /// <summary>Opens the mode's scene from the menu as PopupCtr2 does and lets it set up.</summary>
+        public static void Mode(int sw, float seconds = 1f)
+        {
+            PopupCtr2.instan.okLoadGame(sw);
+            Driver.Wait(seconds);
+        }
+
+        public static string SceneName => SceneManager.GetActiveScene().name;
+
+        public static T Get<T>(string path) where T : Component => Driver.Find(path).GetComponent<T>();
+
+        /// <summary>Fails on any exception a script threw so far.</summary>
+        public static void NoErrors()
+        {
+            Assert.True(PlayerLoop.Errors.Count == 0, string.Join("\n", PlayerLoop.Errors));
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using Host;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void SceneZeroPreparesTheGameAndOpensTheMenu()
+        {
+            Play.Start();
+            Assert.Equal("Menu", Play.SceneName);
+            Assert.Equal("0", PlayerPrefs.GetString(GameLoad._STATUSEASY));
+            Assert.Equal(3, PlayerPrefs.GetInt(GameLoad._SOUND));
+            Assert.True(AudioCtr.instance.audioSo.isPlaying);
+            Assert.Equal("0", Play.Get<UnityEngine.UI.Text>("Popup/Top/Coin").text);
+            Assert.True(GameLoad.onPlay);
+            Play.NoErrors();
+        }
+    }
+}
