@@ -163,9 +163,9 @@ namespace UnityEngine
         public static Collider2D OverlapPoint(Vector2 point, int layerMask)
         {
             Collider2D hit = null;
-            foreach (Collider2D c in PlayerLoop.Colliders())
+            foreach (Collider2D c in PlayerLoop.Collect<Collider2D>())
             {
-                if ((layerMask & (1 << c.gameObject.layer)) != 0 && c is BoxCollider2D box && box.Contains(point)) hit = c;
+                if (c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0 && c is BoxCollider2D box && box.Contains(point)) hit = c;
             }
             return hit;
         }
