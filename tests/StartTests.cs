@@ -16,6 +16,12 @@ namespace Tests
             Assert.True(AudioCtr.instance.audioSo.isPlaying);
             Assert.Equal("0", Play.Get<UnityEngine.UI.Text>("Popup/Top/Coin").text);
             Assert.True(GameLoad.onPlay);
+            Assert.Equal(3, PlayerPrefs.GetInt(GameLoad._BOMB_TRIGON));
+            PlayerPrefs.SetInt(GameLoad._COIN, 40);
+            PlayerLoop.LoadScene(0);
+            Driver.Wait(0.5f);
+            Assert.Equal(40, PlayerPrefs.GetInt(GameLoad._COIN));
+            Assert.Equal("Menu", Play.SceneName);
             Play.NoErrors();
         }
     }
