@@ -13,7 +13,7 @@ namespace Host
         static void BuildMenu()
         {
             Build.Audio();
-            Build.Popup(new[] { "Shop", "XacNhan" });
+            PopupCtr2 p = Build.Popup(new[] { "Shop", "XacNhan" });
             spinRandomCtr spin = Build.Effect<spinRandomCtr>("Spin");
             GameObject box = Build.Obj("Modes");
             for (int i = 0; i < modes.Length; i++)
@@ -35,6 +35,7 @@ namespace Host
             Build.Text("Goal", tab.gameObject, -1, 0);
             Build.Text("Coin", tab.gameObject, 0, 0);
             questCtr q = quest.AddComponent<questCtr>();
+            Build.Set(p, "quest", q);
             Build.Set(q, "prTabBg", Build.Prefab(tab.gameObject));
             Build.Set(q, "bgIcon", Build.Sprites("tabBg", 3));
             Build.Set(q, "imBt", Build.Sprites("tabBt", 3));

@@ -39,6 +39,10 @@ public class PopupCtr2 : MonoBehaviour {
 	[SerializeField]
 	private GameObject bgOb, giftBox, prUiText, winStar, winNew;
 
+	// Menu: the quest list whose click lock the XacNhan panel's No releases.
+	[SerializeField]
+	private questCtr quest;
+
 	// Placed pieces left until the gift box shows.
 	[SerializeField]
 	private int giftMax = 10;
@@ -134,6 +138,12 @@ public class PopupCtr2 : MonoBehaviour {
 	public void yesXacNhan()
 	{
 		okLoadGame(msce);
+	}
+
+	public void noXacNhan()
+	{
+		SetPanel("XacNhan", false);
+		quest._onClk = false;
 	}
 
 	/// <summary>

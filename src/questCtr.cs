@@ -112,7 +112,8 @@ public class questCtr : MonoBehaviour {
                     {
                         GameObject ob = Instantiate(prTabBg);
 
-                        // _onClk ignores further clicks until xetClick has handled this one.
+                        // _onClk ignores further clicks until a handler clears it. The claim
+                        // branch of xetClick clears it after paying out.
                         ob.transform.GetChild(0).GetComponent<Button>().onClick.AddListener(delegate{
 
                             if(!_onClk)
@@ -312,7 +313,6 @@ public class questCtr : MonoBehaviour {
             // For a quest that is not ready, the mode column is handed to the popup as msce.
             PopupCtr2.instan.msce = int.Parse(bg[2]);
             PopupCtr2.instan.xetXacNhan();
-            _onClk = false;
         }
 	}
     
