@@ -320,10 +320,11 @@ public class GameMatch3 : MonoBehaviour
             for (int j = 0; j < _h; j++)
             {
                 string[] _arBl = _arBlE[dem].Split(char.Parse(","));
-                arPoSqr[i, j].GetComponent<SqrMatch3>().Lev = int.Parse(_arBl[1]);
-                arPoSqr[i, j].GetComponent<SqrMatch3>().Check = false;
-                arPoSqr[i, j].GetComponent<SqrMatch3>().UseOk = false;
-                arPoSqr[i, j].GetComponent<SqrMatch3>().configSqr(int.Parse(_arBl[0]));
+                GameObject sq = FScript._checkLayer(new Vector2(boxSqr.transform.position.x - (_w - 1) * space / 2f + i * space, boxSqr.transform.position.y - (_h - 1) * space / 2f + j * space), "SQR");
+                sq.GetComponent<SqrMatch3>().Lev = int.Parse(_arBl[1]);
+                sq.GetComponent<SqrMatch3>().Check = false;
+                sq.GetComponent<SqrMatch3>().UseOk = false;
+                sq.GetComponent<SqrMatch3>().configSqr(int.Parse(_arBl[0]));
                 dem++;
             }
         }
@@ -883,6 +884,7 @@ public class GameMatch3 : MonoBehaviour
         {
             case 3:
                 // 3 item bien mat
+                eRoi = true;
                 for (int i = 0; i < _w; i++)
                 {
                     if (arPoSqr[i, listSqrItem[0].GetComponent<SqrMatch3>().Y].GetComponent<SqrMatch3>().Lev > 0 && arPoSqr[i, listSqrItem[0].GetComponent<SqrMatch3>().Y].GetComponent<SqrMatch3>().Lev != 5)
