@@ -727,9 +727,9 @@ public class GamePuzzle : MonoBehaviour {
         if (on)
         {
             _level++;
-            // Wrapping to 0 sends the player home through the _level > 0 check below, so the last
-            // entry of arLevel is never played from here.
-            if (_level >= lvGame.arLevel.Length- 1)
+            // Past the last level, wrapping to 0 sends the player home through the _level > 0
+            // check below.
+            if (_level > lvGame.arLevel.Length)
             {
                 _level = 0;
             }
