@@ -106,6 +106,7 @@ namespace Host
             if (t != null && t.text != "") sb.Append(" text=\"").Append(t.text.Replace("\n", "\\n")).Append('"');
             Image im = go.GetComponent<Image>();
             if (im != null && im.sprite != null) sb.Append(" sprite=").Append(im.sprite.name);
+            if (im != null && im.fillAmount < 1) sb.Append(string.Format(CultureInfo.InvariantCulture, " fill={0:0.###}", im.fillAmount));
             SpriteRenderer sr = go.GetComponent<SpriteRenderer>();
             if (sr != null && sr.sprite != null) sb.Append(" sprite=").Append(sr.sprite.name);
             BoxCollider2D col = go.GetComponent<BoxCollider2D>();

@@ -54,6 +54,22 @@ namespace Host
                 case "click":
                     if (!Driver.Click(rest)) Console.WriteLine("not clickable: " + rest);
                     break;
+                case "down":
+                    Input.mousePosition = new Vector3(F(a[0]), F(a[1]), 0);
+                    Input.SetMouseButton(0, true);
+                    Driver.Frame();
+                    break;
+                case "up":
+                    Input.SetMouseButton(0, false);
+                    Driver.Frame();
+                    break;
+                case "pause":
+                    PlayerLoop.Pause(true);
+                    Driver.Frame();
+                    break;
+                case "type":
+                    Driver.Find(a[0]).GetComponent<UnityEngine.UI.InputField>().text = a.Length > 1 ? a[1] : "";
+                    break;
                 case "wait":
                     Driver.Wait(F(a[0]));
                     break;
