@@ -1,6 +1,10 @@
+using System.IO;
+
 using UnityEngine;
 
 using UnityEngine.SceneManagement;
+
+using LitJson;
 
 
 
@@ -14,9 +18,10 @@ public class GameLoad : MonoBehaviour {
 	public static float CM = 1f;
 
 	// Board spacings in world units: _Space the square boards, _Space1 the picker tiles and the
-	// trigon rows, _Space2 half a trigon triangle and the puzzle tray slots.
+	// trigon rows, _Space2 half a trigon triangle and the puzzle tray slots. A trigon down cell
+	// sits _Space above its row, so the rows are 2 x _Space apart and the cells do not overlap.
 	public static float _Space = 0.6f;
-	public static float _Space1 = 0.7f;
+	public static float _Space1 = 1.2f;
 	public static float _Space2 = 0.4f;
 
 	// lok: the board of the mode is built. Act: an action runs. stMove: a piece is dragged.
@@ -60,9 +65,20 @@ public class GameLoad : MonoBehaviour {
 	// Trigon: [0] the lines, [1] the placements of each piece id.
 	public static dataCheck[] arChTrg;
 
-	public static string _TableTrigon;
+	// Trigon board: 8 rows of 16 flags, "1" a cell. Cell (row, column) is an up triangle when the
+	// column is even; odd rows sit one column to the right. The 96 cells make a hexagon of side 4.
+	public static string _TableTrigon =
+		"0,0,0,0,1,1,1,1,1,1,1,1,1,0,0,0," +
+		"0,0,1,1,1,1,1,1,1,1,1,1,1,0,0,0," +
+		"0,0,1,1,1,1,1,1,1,1,1,1,1,1,1,0," +
+		"1,1,1,1,1,1,1,1,1,1,1,1,1,1,1,0," +
+		"0,1,1,1,1,1,1,1,1,1,1,1,1,1,1,1," +
+		"0,1,1,1,1,1,1,1,1,1,1,1,1,1,0,0," +
+		"0,0,0,1,1,1,1,1,1,1,1,1,1,1,0,0," +
+		"0,0,0,1,1,1,1,1,1,1,1,1,0,0,0,0";
 
-	public static string _arBom;
+	// Trigon bomb: the cell numbers of the three rings around the centre, innermost first.
+	public static string _arBom = "39,40,41,54,55,56-24,25,26,27,28,37,38,42,43,52,53,57,58,67,68,69,70,71-11,12,13,14,15,16,17,22,23,29,30,35,36,44,45,50,51,59,60,65,66,72,73,78,79,80,81,82,83,84";
 
 	void Start()
 	{
@@ -82,6 +98,8 @@ public class GameLoad : MonoBehaviour {
 		{
 			if (!PlayerPrefs.HasKey(arBoost[i])) PlayerPrefs.SetInt(arBoost[i], 3);
 		}
+
+		arChTrg = JsonMapper.ToObject<dataCheck[]>(File.ReadAllText(Path.Combine(Application.dataPath, "trigon.json")));
 
 		SceneManager.LoadScene("Menu");
 	}
