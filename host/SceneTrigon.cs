@@ -1,5 +1,6 @@
 // Scene 5, GameTrigon: GameTrigon with its canvas Uid1 (the board, the boosters, the three piece
-// slots), the cell prefab, the rotate marks, the effects, the UI with "Confirm" and a way home, and the sounds.
+// slots), the cell prefab, the rotate marks, the effects, the UI with "Confirm" and a way home, and
+// the sounds.
 using UnityEngine;
 using UnityEngine.UI;
 
