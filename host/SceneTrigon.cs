@@ -42,7 +42,9 @@ namespace Host
                 slots[k].AddComponent<blockHoldTrigCtr>();
                 for (int i = 0; i < 9; i++)
                 {
-                    Build.Text("Tx", Build.Image("part", slots[k]).gameObject);
+                    GameObject part = Build.Image("part", slots[k]).gameObject;
+                    Build.Text("Tx", part);
+                    part.SetActive(false);
                 }
                 marks[k] = Build.Image("rota (" + k + ")", rota, (k - 1) * 2.4f + 0.8f, -6.5f).gameObject;
                 marks[k].SetActive(false);

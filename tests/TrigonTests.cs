@@ -163,6 +163,7 @@ namespace Tests
             Assert.Equal("" + score, Play.Get<Text>("Popup/Top/Best").text);
             Assert.Equal(held, PlayerPrefs.GetString(GameLoad._BLOCKMOVE_TRIGON));
             Assert.Equal(0, Slot(1).Exist);
+            Assert.DoesNotContain("part", Driver.Show("Uid1/Blocks/block (1)"));
             for (int n = 0; n < 96; n++)
             {
                 Assert.Equal(pl.Split(',').Contains("" + n) ? col : 0, Cell("" + n).COL);
