@@ -13,7 +13,10 @@ namespace Host
         public static int Main(string[] args)
         {
             Scenes.RegisterAll();
-            Application.dataPath = Path.Combine(AppContext.BaseDirectory, "Data");
+            // As in the editor, the data folder is the project's own (src/Data), so the level editor
+            // saves into the shipped level file; a build without the sources reads its copy.
+            string src = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../src/Data"));
+            Application.dataPath = Directory.Exists(src) ? src : Path.Combine(AppContext.BaseDirectory, "Data");
             PlayerLoop.LoadScene(0);
             Driver.Wait(0.5f);
             string line;
