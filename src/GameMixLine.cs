@@ -729,6 +729,7 @@ public class GameMixLine : MonoBehaviour
         {
             FScript._play(AudioCtr.instance.noMoveLine);
             ob1.GetComponent<SqrLineCtr>().anim.SetInteger("kieu", 1);
+            ob1.GetComponent<SqrLineCtr>().idA = 5;
             ob1 = null;
             PopupCtr2.instan.checkOnPlay();
         }
@@ -1155,6 +1156,8 @@ public class GameMixLine : MonoBehaviour
         if (del)
         {
             GameObject[] ar = arObjDo(arSqr[x1, y1], 2, 0);
+            // Every bomb goes, in the 5x5 or by a projectile, so none is left to blow up.
+            obBom = null;
             FScript._play(AudioCtr.instance.eatStarLine);
             for (int i = 0; i < ar.Length; i++)
             {
@@ -1781,6 +1784,7 @@ public class GameMixLine : MonoBehaviour
                         if (arSqr[i, j].GetComponent<SqrLineCtr>().id == 10)
                         {
                             Bom--;
+                            obBom = null;
                         }
                         if (arSqr[i, j].GetComponent<SqrLineCtr>().id == 11)
                         {
