@@ -12,11 +12,12 @@ namespace Tests
 {
     public static class Play
     {
-        /// <summary>Empties the world and PlayerPrefs, points Application.dataPath at a fresh
+        /// <summary>Empties the world and PlayerPrefs, seeds the random source, points Application.dataPath at a fresh
         /// copy of the shipped data, loads scene 0 and runs until the menu is up.</summary>
         public static void Start()
         {
             PlayerLoop.Reset();
+            UnityEngine.Random.InitState(1);
             GameLoad.lok = GameLoad.Act = GameLoad.stMove = GameLoad.onPlay = GameLoad.useIt = false;
             Scenes.RegisterAll();
             string data = Path.Combine(Path.GetTempPath(), "blockgame-tests", Guid.NewGuid().ToString("N"));
