@@ -11,7 +11,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; internal set; }
-        public static float time => (float)PlayerLoop.time;
     }
 
     public static class Input
@@ -22,7 +21,6 @@ namespace UnityEngine
 
         public static bool GetMouseButtonDown(int button) => down[button];
         public static bool GetMouseButtonUp(int button) => up[button];
-        public static bool GetMouseButton(int button) => held[button];
 
         /// <summary>Host side: presses or releases a button; the next frame sees the change.</summary>
         public static void SetMouseButton(int button, bool pressed)
@@ -133,14 +131,11 @@ namespace UnityEngine
 
     public class MeshRenderer : Renderer { }
 
+    /// <summary>An animator with no clips: parameters are set and nothing plays.</summary>
     public class Animator : Behaviour
     {
-        readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
-
-        public void SetBool(string name, bool value) => parameters[name] = value;
-        public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && v is bool b && b;
-        public void SetInteger(string name, int value) => parameters[name] = value;
-        public int GetInteger(string name) => parameters.TryGetValue(name, out object v) && v is int i ? i : 0;
+        public void SetBool(string name, bool value) { }
+        public void SetInteger(string name, int value) { }
     }
 
     public class Collider2D : Behaviour { }
@@ -183,12 +178,6 @@ namespace UnityEngine
         }
 
         public static string LayerToName(int layer) => layer < names.Count ? names[layer] : "";
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string n in layerNames) mask |= 1 << NameToLayer(n);
-            return mask;
-        }
     }
 
     /// <summary>The leaderboard service with no signed-in player: every report fails.</summary>

@@ -13,7 +13,6 @@ namespace UnityEngine.Events
         List<UnityAction> listeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveAllListeners() => listeners.Clear();
         public void Invoke()
         {
             foreach (UnityAction a in listeners.ToArray()) a();
@@ -51,13 +50,12 @@ namespace UnityEngine.UI
         public class ButtonClickedEvent : Events.UnityEvent { }
 
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
-        public bool interactable = true;
 
-        /// <summary>What the event system does on a click: nothing unless the button is active,
-        /// enabled and interactable.</summary>
+        /// <summary>What the event system does on a click: nothing unless the button is active
+        /// and enabled.</summary>
         public bool Click()
         {
-            if (destroyed || !enabled || !interactable || !gameObject.activeInHierarchy) return false;
+            if (destroyed || !enabled || !gameObject.activeInHierarchy) return false;
             onClick.Invoke();
             return true;
         }
