@@ -449,6 +449,7 @@ public class GameMerged : MonoBehaviour {
 
   void callPanelOver()
   {
+    saveGM();
     PlayerPrefs.SetInt( GameLoad._FIRST_MERGE, 0 );
     PlayerPrefs.SetInt( GameLoad._SCORE_MERGE, 0 );
     PopupCtr2.instan.SetPanel( "Over", true );

@@ -1156,7 +1156,6 @@ public class GameMixLine : MonoBehaviour
         if (del)
         {
             GameObject[] ar = arObjDo(arSqr[x1, y1], 2, 0);
-            // Every bomb goes, in the 5x5 or by a projectile, so none is left to blow up.
             obBom = null;
             FScript._play(AudioCtr.instance.eatStarLine);
             for (int i = 0; i < ar.Length; i++)

@@ -283,6 +283,7 @@ public class PopupCtr2 : MonoBehaviour {
 		SelectLevelCtr sl = panel("SelectLv").GetComponent<SelectLevelCtr>();
 		sl.lvBt = index;
 		sl.createOlv();
+		GamePuzzle.instance.step = sl.STEP;
 	}
 
 	public void playLevel()

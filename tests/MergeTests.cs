@@ -142,6 +142,8 @@ namespace Tests
             Drop(X(4), 3);
             Assert.True(Active("Popup/Over") && Active("UiC1/Bottom/NoSpace"));
             Assert.Equal(0, PlayerPrefs.GetInt(GameLoad._FIRST_MERGE));
+            Assert.Equal(Score, Play.Get<Text>("Popup/Top/Best").text);
+            Assert.Equal(Score, "" + PlayerPrefs.GetInt(GameLoad._BEST_MERGE));
             Assert.True(Driver.Click("Popup/Over/" + button));
             Driver.Wait(1);
         }

@@ -99,6 +99,18 @@ namespace Tests
         }
 
         [Fact]
+        public void AfterAHardTabSwitchADropFillsByHardsStep()
+        {
+            Open();
+            Assert.True(Driver.Click("Popup/SelectLv/Hard"));
+            Assert.True(Driver.Click(Tiles + "0"));
+            List<BlockLayout> ps = Pieces();
+            Place(ps[0]);
+            Assert.Equal(1 - 1f / (ps.Count * 2 + 7), Play.Get<Image>("Popup/Top/Bar").fillAmount, 4);
+            Play.NoErrors();
+        }
+
+        [Fact]
         public void WinNeedsEveryPieceThenSavesStarsAndOffersNextReplayHome()
         {
             Open(0);
