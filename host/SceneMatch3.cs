@@ -1,5 +1,5 @@
 // Scene 7, GameMatch3: the board canvas UiG1 (cells, tiles, effects), its prefabs and sprite sets,
-// a Reset button wired to resetGame, the UI and sounds.
+// a Reset button wired to resetGame, the UI with a way home, and the sounds.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -41,6 +41,7 @@ namespace Host
             g.mau6 = Build.Sprites("mau6_", 6);
             g.mau7 = Build.Sprites("mau7_", 6);
             Build.Button("Reset", p.gameObject, 2.5f, -4.5f, () => GameMatch3.instance.resetGame());
+            Build.Button("Home", p.gameObject, -2.5f, 5.2f, p.backHomeBt);
         }
     }
 }

@@ -1,5 +1,6 @@
 // Scene 4, GameMerged: the canvas UiC1 with the 5x5 board, the piece holder and the delete booster,
-// the cell and tile prefabs, the effects, the UI with the "Over" and "Shop" panels, and the sounds.
+// the cell and tile prefabs, the effects, the UI with the "Over" and "Shop" panels
+// and a way home, and the sounds.
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.UI;
@@ -11,7 +12,8 @@ namespace Host
         static void BuildMerged()
         {
             Build.Audio();
-            Build.Popup(new[] { "Over", "Shop" });
+            PopupCtr2 p = Build.Popup(new[] { "Over", "Shop" });
+            Build.Button("Home", p.gameObject, -2.5f, 5.2f, p.backHomeBt);
             // UiC1 counts in canvas units: 56 of them are half a cell (_Space / 2), the shift
             // setNewBlock gives a single tile to centre it in the holder.
             float u = GameLoad._Space / 2 / 56, cell = 112;

@@ -1,5 +1,6 @@
 // Scene 6, GameMixLine: UiE1 (1 the board, 2 the projectile and smoke pools, 3 the bomb and kill
-// boosters), the cell, projectile and smoke prefabs, the monster, the effects, the UI and sounds.
+// boosters), the cell, projectile and smoke prefabs, the monster, the effects, the UI with a
+// way home, and the sounds.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -10,7 +11,8 @@ namespace Host
         static void BuildMixLine()
         {
             Build.Audio();
-            Build.Popup(new[] { "Shop", "Confirm" });
+            PopupCtr2 p = Build.Popup(new[] { "Shop", "Confirm" });
+            Build.Button("Home", p.gameObject, -2.5f, 5.2f, p.backHomeBt);
             GameObject ui = Build.Obj("UiE1");
             ui.AddComponent<CanvasScaler>();
             Build.Obj("Bg", ui);
