@@ -1,6 +1,7 @@
 // Drives the stand-in player as a person would: mouse taps and drags at world points, button
 // clicks by path, waiting, and a listing of the scene. The start program and the tests share it.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 using UnityEngine;
@@ -80,7 +81,7 @@ namespace Host
         }
 
         /// <summary>The active objects under path (or the whole scene), one a line: name, world
-        /// position, Text, sprite name and collider layer.</summary>
+        /// position, Text, sprite name, collider layer and animator values.</summary>
         public static string Show(string path = "")
         {
             StringBuilder sb = new StringBuilder();
@@ -111,6 +112,8 @@ namespace Host
             if (sr != null && sr.sprite != null) sb.Append(" sprite=").Append(sr.sprite.name);
             BoxCollider2D col = go.GetComponent<BoxCollider2D>();
             if (col != null && col.enabled) sb.Append(" layer=").Append(LayerMask.LayerToName(go.layer));
+            Animator an = go.GetComponent<Animator>();
+            if (an != null) foreach (KeyValuePair<string, object> v in an.Values) sb.Append(' ').Append(v.Key).Append('=').Append(v.Value);
             sb.Append('\n');
             for (int i = 0; i < go.transform.childCount; i++) Show(go.transform.GetChild(i).gameObject, depth + 1, sb);
         }

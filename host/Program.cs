@@ -17,6 +17,8 @@ namespace Host
             // saves into the shipped level file; a build without the sources reads its copy.
             string src = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../src/Data"));
             Application.dataPath = Directory.Exists(src) ? src : Path.Combine(AppContext.BaseDirectory, "Data");
+            // Kept between runs beside Host.dll, so a fresh build starts as a first run.
+            PlayerPrefs.Load(Path.Combine(AppContext.BaseDirectory, "PlayerPrefs.txt"));
             PlayerLoop.LoadScene(0);
             Driver.Wait(0.5f);
             string line;
@@ -33,7 +35,9 @@ namespace Host
                 {
                     Console.WriteLine("error: " + e.Message);
                 }
+                PlayerPrefs.Save();
             }
+            PlayerPrefs.Save();
             return 0;
         }
 
@@ -80,6 +84,8 @@ namespace Host
                     Console.Write(Driver.Show(rest));
                     break;
                 case "scene":
+                    // As PopupCtr2 does on leaving a scene: each mode builds its board only while lok is false.
+                    GameLoad.lok = GameLoad.onPlay = GameLoad.Act = GameLoad.stMove = GameLoad.useIt = false;
                     SceneManager.LoadScene(rest);
                     Driver.Wait(0.5f);
                     break;

@@ -1,10 +1,13 @@
 // Stand-in for UnityEngine's runtime services and plain components: Time, Input (mouse set by the
-// host), Camera (screen and world units are one), Screen, Application, PlayerPrefs (in memory),
-// Debug, WaitForSeconds, assets (TextAsset, Sprite, AudioClip) as named placeholders, renderers,
-// Animator, AudioSource, BoxCollider2D with Physics2D.OverlapPoint, LayerMask and Social (no
-// signed-in player: every ReportScore fails).
+// host), Camera (screen and world units are one), Screen, Application, PlayerPrefs (in memory, or
+// kept in a file the host names), Debug, WaitForSeconds, assets (TextAsset, Sprite, AudioClip) as
+// named placeholders, renderers, Animator (keeps its parameters, plays nothing), AudioSource,
+// BoxCollider2D with Physics2D.OverlapPoint, LayerMask and Social (no signed-in player: every
+// ReportScore fails).
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
 
 namespace UnityEngine
 {
@@ -72,6 +75,27 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue = "") => values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
         public static void SetString(string key, string value) => values[key] = value;
         public static void DeleteAll() => values.Clear();
+
+        // The file Save writes, named by the start program through Load; none keeps the values in
+        // memory only.
+        static string file;
+
+        /// <summary>Reads the values kept in path, if it exists; Save writes them back there.</summary>
+        public static void Load(string path)
+        {
+            file = path;
+            values.Clear();
+            if (!File.Exists(path)) return;
+            foreach (KeyValuePair<string, JsonElement> p in JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(path)))
+            {
+                values[p.Key] = p.Value.ValueKind == JsonValueKind.Number ? p.Value.GetInt32() : (object)p.Value.GetString();
+            }
+        }
+
+        public static void Save()
+        {
+            if (file != null) File.WriteAllText(file, JsonSerializer.Serialize(values));
+        }
     }
 
     public static class Debug
@@ -132,10 +156,16 @@ namespace UnityEngine
     public class MeshRenderer : Renderer { }
 
     /// <summary>An animator with no clips: parameters are set and nothing plays.</summary>
+    /// <summary>Plays no clips: keeps the last value set for each parameter, which the host's
+    /// listing shows.</summary>
     public class Animator : Behaviour
     {
-        public void SetBool(string name, bool value) { }
-        public void SetInteger(string name, int value) { }
+        readonly Dictionary<string, object> values = new Dictionary<string, object>();
+
+        public IReadOnlyDictionary<string, object> Values => values;
+
+        public void SetBool(string name, bool value) => values[name] = value;
+        public void SetInteger(string name, int value) => values[name] = value;
     }
 
     public class Collider2D : Behaviour { }
