@@ -49,16 +49,13 @@ namespace Spine.Unity
     public class SkeletonAnimation : MonoBehaviour
     {
         /// <summary>How long every animation plays, in seconds of engine time at timeScale 1.</summary>
-        public const float AnimationLength = 1f;
+        internal const float AnimationLength = 1f;
 
         [System.NonSerialized]
         public AnimationState state = new AnimationState();
         public float timeScale = 1;
 
         public AnimationState AnimationState => state;
-
-        /// <summary>The name of the animation playing now, or null.</summary>
-        public string AnimationName => state.current?.name;
 
         void Update() => state.Advance(Time.deltaTime * timeScale);
     }

@@ -136,7 +136,6 @@ namespace UnityEngine
         public override string name { get => go.name; set => go.name = value; }
 
         public T GetComponent<T>() => go.GetComponent<T>();
-        public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
     }
 
     public class Behaviour : Component
@@ -198,7 +197,7 @@ namespace UnityEngine
             set => localPosition = parent is null ? value : parent.InverseTransformPoint(value);
         }
 
-        public Quaternion rotation
+        internal Quaternion rotation
         {
             get => parent is null ? localRotation : parent.rotation * localRotation;
             set => localRotation = parent is null ? value : Quaternion.Inverse(parent.rotation) * value;
@@ -208,7 +207,7 @@ namespace UnityEngine
 
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
 
-        public Vector3 InverseTransformPoint(Vector3 p)
+        internal Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 s = lossyScale, d = Quaternion.Inverse(rotation) * (p - position);
             return new Vector3(s.x == 0 ? 0 : d.x / s.x, s.y == 0 ? 0 : d.y / s.y, s.z == 0 ? 0 : d.z / s.z);

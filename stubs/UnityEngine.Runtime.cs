@@ -13,7 +13,7 @@ namespace UnityEngine
 {
     public static class Time
     {
-        public static float deltaTime { get; internal set; }
+        internal static float deltaTime { get; set; }
     }
 
     public static class Input
@@ -56,8 +56,8 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; set; } = 1080;
-        public static int height { get; set; } = 1920;
+        public static int width { get; } = 1080;
+        public static int height { get; } = 1920;
     }
 
     public static class Application
@@ -74,7 +74,7 @@ namespace UnityEngine
         public static void SetInt(string key, int value) => values[key] = value;
         public static string GetString(string key, string defaultValue = "") => values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
         public static void SetString(string key, string value) => values[key] = value;
-        public static void DeleteAll() => values.Clear();
+        internal static void DeleteAll() => values.Clear();
 
         // The file Save writes, named by the start program through Load; none keeps the values in
         // memory only.
@@ -114,7 +114,7 @@ namespace UnityEngine
     {
         public TextAsset(string text) { this.text = text; }
 
-        public string text { get; }
+        internal string text { get; }
         public override string ToString() => text;
     }
 
@@ -132,18 +132,15 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public AudioClip clip;
         public bool loop;
 
-        public bool isPlaying { get; private set; }
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
+        public void Play() { }
+        public void Stop() { }
         public void PlayOneShot(AudioClip clip) { }
     }
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         public int sortingOrder;
     }
 
@@ -155,7 +152,6 @@ namespace UnityEngine
 
     public class MeshRenderer : Renderer { }
 
-    /// <summary>An animator with no clips: parameters are set and nothing plays.</summary>
     /// <summary>Plays no clips: keeps the last value set for each parameter, which the host's
     /// listing shows.</summary>
     public class Animator : Behaviour

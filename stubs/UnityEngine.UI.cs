@@ -13,7 +13,7 @@ namespace UnityEngine.Events
         List<UnityAction> listeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call) => listeners.Add(call);
-        public void Invoke()
+        internal void Invoke()
         {
             foreach (UnityAction a in listeners.ToArray()) a();
         }

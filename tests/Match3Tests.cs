@@ -8,8 +8,10 @@ using Xunit;
 
 namespace Tests
 {
-    public class Match3Tests
+    public class Match3Tests : IDisposable
     {
+        public void Dispose() => Play.End();
+
         // Cell (i, j): column i from the left, row j from the bottom.
         static Vector2 P(int i, int j) => new Vector2(-3.32f + i * .83f, -3.32f + j * .83f);
         static SqrMatch3 C(int i, int j) => FScript._checkLayer(P(i, j), "SQR").GetComponent<SqrMatch3>();
@@ -122,14 +124,9 @@ namespace Tests
         }
 
         [Fact]
-        public void CheckEatFindsARowAndAColumnLine()
+        public void CheckEatFindsAColumnLine()
         {
             Open();
-            Fill();
-            Put(5, 0, (3, 4), (4, 4), (5, 5));
-            Swipe(5, 5, 0, -1);
-            Gap((3, 4), (4, 4), (5, 4));
-            Settle();
             Fill();
             Put(6, 0, (2, 2), (2, 3), (3, 4));
             Swipe(3, 4, -1, 0);

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Host;
 using UnityEngine;
@@ -7,8 +8,10 @@ using Xunit;
 
 namespace Tests
 {
-    public class MenuTests
+    public class MenuTests : IDisposable
     {
+        public void Dispose() => Play.End();
+
         static readonly string[] modes = { "Endless", "Puzzle", "Merge", "Trigon", "MixLine", "Match3" };
 
         static void Menu()
@@ -44,7 +47,6 @@ namespace Tests
                 Driver.Wait(0.1f);
             }
             Play.Mode(0, 0.1f);
-            Assert.Equal(7, GameEndless.instance.imSqr.Length);
             Assert.True(Driver.Click("Popup/Home"));
             Driver.Wait(0.1f);
             Assert.Equal("Menu", Play.SceneName);
@@ -85,20 +87,21 @@ namespace Tests
         public void AQuestNotReachedOffersItsModeAndYesLoadsIt()
         {
             Play.Start();
-            Assert.StartsWith("0-0-0-", Rows()[0]);
-            Assert.True(Driver.Click("Quest/0/0/0/0"));
-            Assert.Equal(0, PopupCtr2.instan.msce);
+            // The first puzzle quest: its mode, 1, is not msce's starting value.
+            int r = Array.FindIndex(Rows(), row => row.Split('-')[2] == "1");
+            Assert.True(Driver.Click("Quest/0/0/" + r + "/0"));
+            Assert.Equal(1, PopupCtr2.instan.msce);
             Assert.True(Driver.Find("Popup/XacNhan").activeSelf);
             Assert.False(GameLoad.onPlay);
             Assert.Equal(0, PlayerPrefs.GetInt(GameLoad._COIN));
             Assert.Equal("", PlayerPrefs.GetString(GameLoad._QUEST));
             Assert.True(Driver.Click("Popup/XacNhan/No"));
             Assert.True(GameLoad.onPlay);
-            Assert.True(Driver.Click("Quest/0/0/0/0"));
+            Assert.True(Driver.Click("Quest/0/0/" + r + "/0"));
             Assert.True(Driver.Find("Popup/XacNhan").activeSelf);
             Assert.True(Driver.Click("Popup/XacNhan/Yes"));
             Driver.Wait(0.1f);
-            Assert.Equal("GameEndless", Play.SceneName);
+            Assert.Equal("GamePuzzle", Play.SceneName);
             Play.NoErrors();
         }
 

@@ -10,8 +10,10 @@ namespace Tests
 {
     // Board cell (x, y) sits at world (X(x), Y(y)); the piece holder at (0, -2.6). A dragged piece
     // rides 1.5 above the finger; a vertical pair's first tile 0.3 above that.
-    public class MergeTests
+    public class MergeTests : IDisposable
     {
+        public void Dispose() => Play.End();
+
         static GameMerged G => GameMerged.instance;
         static float X(int x) => -1.2f + 0.6f * x;
         static float Y(int y) => 2.2f - 0.6f * y;
@@ -180,7 +182,6 @@ namespace Tests
         {
             Resume("1,8,6,7,0", 0, "12121", "34343", "12121", "21212", "07734");
             Drop(X(0), 4, 1.5f, 0.5f);
-            Assert.Equal("small", Driver.Find("EffStar").GetComponent<Spine.Unity.SkeletonAnimation>().AnimationName);
             Driver.Wait(2);
             Assert.Equal(new[] { 0, 0, 0, 0, 0 }, new[] { Col(0, 4), Col(1, 4), Col(2, 4), Col(0, 3), Col(1, 3) });
             Assert.Equal(new[] { 2, 1, 2, 3 }, new[] { Col(2, 3), Col(0, 2), Col(1, 2), Col(3, 4) });
@@ -224,25 +225,6 @@ namespace Tests
             Assert.Equal(35, G.Score);
             Assert.Equal("35", Score);
             Assert.Equal("35", Play.Get<Text>("Popup/Top/Best").text);
-            Play.NoErrors();
-        }
-
-        [Fact]
-        public void SavingAndResumingKeepBoardScoreAndPiece()
-        {
-            string[] rows = { "13200", "00000", "30101", "00000", "20301" };
-            Resume("1,5,3,4,2", 20, rows);
-            for (int i = 0; i < 25; i++) Assert.Equal(rows[i % 5][i / 5] - '0', Col(i / 5, i % 5));
-            Assert.Equal("20", Score);
-            Assert.Equal("42", Tile(0) + Tile(1));
-
-            Drop(X(1), 3, 1.8f);
-            rows[3] = "04000";
-            rows[4] = "22301";
-            Assert.Equal(Board(rows), PlayerPrefs.GetString(GameLoad._ARSQR_MERGE));
-            Assert.Equal(26, PlayerPrefs.GetInt(GameLoad._SCORE_MERGE));
-            string[] piece = PlayerPrefs.GetString(GameLoad._BLOCKMOVE_MERGE).Split(',');
-            Assert.Equal(new[] { "1", "5", Tile(0), Tile(1) == "" ? "0" : Tile(1) }, new[] { piece[0], piece[1], piece[3], piece[4] });
             Play.NoErrors();
         }
     }

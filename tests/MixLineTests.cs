@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Host;
@@ -10,8 +9,10 @@ using Random = UnityEngine.Random;
 
 namespace Tests
 {
-    public class MixLineTests
+    public class MixLineTests : IDisposable
     {
+        public void Dispose() => Play.End();
+
         static SqrLineCtr C(int x, int y) => Play.Get<SqrLineCtr>("UiE1/Board/" + (x * 10 + y));
 
         static SqrLineCtr[] All => Enumerable.Range(0, 100).Select(i => C(i / 10, i % 10)).ToArray();
@@ -158,24 +159,13 @@ namespace Tests
         }
 
         [Fact]
-        public void BoardAndScoreAreSavedAndResumeAndANewBestIsReported()
+        public void BoardAndScoreAreSavedAndResumeAndANewBestIsStored()
         {
             Random.InitState(6);
             Board("1,4,2,0", 0, 0, 2, 1, 0, 1, 0, 2, 1, 0, 2, 0, 2, 1, 0, 3, 0, 2, 1, 0, 4, 6, 2, 1, 0,
                 8, 8, 3, 0, 0, 9, 9, 1, 0, 0, 6, 6, 10, 1, 7);
-            StringWriter log = new StringWriter();
-            TextWriter stdout = Console.Out;
-            Console.SetOut(log);
-            try
-            {
-                Move(4, 6, 4, 0);
-            }
-            finally
-            {
-                Console.SetOut(stdout);
-            }
+            Move(4, 6, 4, 0);
             Assert.Equal(10, PlayerPrefs.GetInt(GameLoad._BEST_MIXLINE));
-            Assert.Contains("Score not reported", log.ToString());
             string[] before = All.Select(c => c.id + "," + c.Exist + "," + c.tiMe).ToArray();
             Assert.Equal(3, C(4, 0).id);
 

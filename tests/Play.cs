@@ -12,15 +12,18 @@ namespace Tests
 {
     public static class Play
     {
+        static string data;
+
         /// <summary>Empties the world and PlayerPrefs, seeds the random source, points Application.dataPath at a fresh
         /// copy of the shipped data, loads scene 0 and runs until the menu is up.</summary>
         public static void Start()
         {
+            End();
             PlayerLoop.Reset();
             UnityEngine.Random.InitState(1);
             GameLoad.lok = GameLoad.Act = GameLoad.stMove = GameLoad.onPlay = GameLoad.useIt = false;
             Scenes.RegisterAll();
-            string data = Path.Combine(Path.GetTempPath(), "blockgame-tests", Guid.NewGuid().ToString("N"));
+            data = Path.Combine(Path.GetTempPath(), "blockgame-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
             string shipped = Path.Combine(AppContext.BaseDirectory, "Data");
             if (Directory.Exists(shipped))
@@ -30,6 +33,13 @@ namespace Tests
             Application.dataPath = data;
             PlayerLoop.LoadScene(0);
             Driver.Wait(0.5f);
+        }
+
+        /// <summary>Deletes the data copy of the last Start; each test class calls it when a test ends.</summary>
+        public static void End()
+        {
+            if (data != null && Directory.Exists(data)) Directory.Delete(data, true);
+            data = null;
         }
 
         /// <summary>Opens the mode's scene from the menu as PopupCtr2 does and lets it set up.</summary>

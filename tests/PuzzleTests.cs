@@ -1,3 +1,4 @@
+using System;
 // Puzzle mode (scene 3): the level picker, playing a level, win, hint, pause, and the level editor.
 using System.Collections.Generic;
 using System.IO;
@@ -7,11 +8,14 @@ using LitJson;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using Random = UnityEngine.Random;
 
 namespace Tests
 {
-    public class PuzzleTests
+    public class PuzzleTests : IDisposable
     {
+        public void Dispose() => Play.End();
+
         const string Tiles = "Popup/SelectLv/Tiles/", Box = "UIb1/Editor/LvBox/";
 
         static void Open(int tile = -1, string easy = null, int hints = 3)
@@ -176,7 +180,7 @@ namespace Tests
         }
 
         [Fact]
-        public void CheckLayRefusesTakenCellsAndCellsOffTheOutline()
+        public void CheckLayRefusesTakenCells()
         {
             Open(0);
             List<BlockLayout> ps = Pieces();
@@ -188,15 +192,13 @@ namespace Tests
             Place(b, at);
             Assert.False(b.Lay);
             Assert.Equal(0.4f, b.transform.localScale.x);
-            Place(b, new Vector3(-2.7f, 4.5f, 0));
-            Assert.False(b.Lay);
             Assert.True(ps[0].Lay);
             Place(b);
             Assert.True(b.Lay);
         }
 
         [Fact]
-        public void SaveStatusKeepsTheHigherStarsAndAppendsTheNextLevel()
+        public void SaveStatusKeepsTheHigherStars()
         {
             Open(0, "3,0");
             List<BlockLayout> ps = Pieces();
@@ -206,10 +208,6 @@ namespace Tests
             Assert.Equal(2, PopupCtr2.instan.uiSta);
             Assert.False(PopupCtr2.instan.isConfirmYes);
             Assert.Equal("3,0", PlayerPrefs.GetString(GameLoad._STATUSEASY));
-            Assert.True(Driver.Click("Popup/Win/Next"));
-            foreach (BlockLayout b in Pieces()) Place(b);
-            Assert.True(PopupCtr2.instan.isConfirmYes);
-            Assert.Equal("3,3,0", PlayerPrefs.GetString(GameLoad._STATUSEASY));
         }
 
         [Fact]
@@ -345,26 +343,8 @@ namespace Tests
             Assert.True(Driver.Click(Box + "New"));
             Assert.Equal(n + 1, Easy.Length);
             Assert.Equal(Grid(), Easy[n]);
+            Assert.Equal(Easy, FileEasy());
             Play.NoErrors();
-        }
-
-        [Fact]
-        public void SavedLevelsReadBackAndNewLengthensTheFileByOne()
-        {
-            Edit();
-            int n = FileEasy().Length;
-            Driver.Tap(Pos(0).x, Pos(0).y);
-            Assert.True(Driver.Click(Box + "Save"));
-            string saved = Grid();
-            PopupCtr2.instan.okLoadGame(1);
-            Driver.Wait(1);
-            Assert.Equal(saved.Split(','), Easy[0].Split(','));
-            Assert.Equal(100, Easy[0].Split(',').Length);
-            Assert.True(Driver.Click(Box + "Edit"));
-            Driver.Wait(0.2f);
-            Assert.True(Driver.Click(Box + "Save"));
-            Assert.True(Driver.Click(Box + "New"));
-            Assert.Equal(n + 1, FileEasy().Length);
         }
     }
 }

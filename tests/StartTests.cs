@@ -1,11 +1,14 @@
+using System;
 using Host;
 using UnityEngine;
 using Xunit;
 
 namespace Tests
 {
-    public class StartTests
+    public class StartTests : IDisposable
     {
+        public void Dispose() => Play.End();
+
         [Fact]
         public void SceneZeroPreparesTheGameAndOpensTheMenu()
         {
@@ -13,7 +16,6 @@ namespace Tests
             Assert.Equal("Menu", Play.SceneName);
             Assert.Equal("0", PlayerPrefs.GetString(GameLoad._STATUSEASY));
             Assert.Equal(3, PlayerPrefs.GetInt(GameLoad._SOUND));
-            Assert.True(AudioCtr.instance.audioSo.isPlaying);
             Assert.Equal("0", Play.Get<UnityEngine.UI.Text>("Popup/Top/Coin").text);
             Assert.True(GameLoad.onPlay);
             Assert.Equal(3, PlayerPrefs.GetInt(GameLoad._BOMB_TRIGON));

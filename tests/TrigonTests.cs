@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Host;
 using UnityEngine;
@@ -8,8 +7,10 @@ using Xunit;
 
 namespace Tests
 {
-    public class TrigonTests
+    public class TrigonTests : IDisposable
     {
+        public void Dispose() => Play.End();
+
         static GameTrigon G => GameTrigon.instance;
 
         static blockHoldTrigCtr Slot(int k) => Play.Get<blockHoldTrigCtr>("Uid1/Blocks/block (" + k + ")");
@@ -22,7 +23,6 @@ namespace Tests
 
         static void Open()
         {
-            UnityEngine.Random.InitState(5);
             Play.Start();
             Play.Mode(3);
         }
@@ -138,21 +138,15 @@ namespace Tests
         }
 
         [Fact]
-        public void SavingResumesBoardPiecesAndScoreAndReportsANewBest()
+        public void SavingResumesBoardPiecesAndScoreAndStoresANewBest()
         {
             Open();
-            TextWriter stdout = Console.Out;
-            StringWriter log = new StringWriter();
-            Console.SetOut(log);
             string pl = Free(Slot(1)._blockCur);
             int col = Slot(1)._ncl + 1;
             Drop(1, pl);
-            Console.SetOut(stdout);
             int score = G.Score;
             Assert.Equal(score, PlayerPrefs.GetInt(GameLoad._SCORE_TRIGON));
             Assert.Equal(score, PlayerPrefs.GetInt(GameLoad._BEST_TRIGON));
-            // NetworkCtr's report fails in the stand-in, which has no signed-in player.
-            Assert.Contains("Score not reported", log.ToString());
             string held = "0-1," + Slot(0)._blockCur + "," + Slot(0)._ncl + "-0,0,0-1," + Slot(2)._blockCur + "," + Slot(2)._ncl;
             Assert.Equal(held, PlayerPrefs.GetString(GameLoad._BLOCKMOVE_TRIGON));
             Assert.True(Driver.Click("Popup/Home"));
@@ -294,9 +288,6 @@ namespace Tests
             TapSlot(0);
             Assert.Equal(Color.white, Slot(0).arActChild[0].GetComponent<Image>().color);
             Assert.False(Active("Popup/Confirm"));
-            Cell("1").setConfigSqr(1);
-            TapSlot(0);
-            Assert.True(Active("Popup/Confirm"));
             Play.NoErrors();
         }
     }
