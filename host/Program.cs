@@ -84,8 +84,7 @@ namespace Host
                     Console.Write(Driver.Show(rest));
                     break;
                 case "scene":
-                    // As PopupCtr2 does on leaving a scene: each mode builds its board only while lok is false.
-                    GameLoad.lok = GameLoad.onPlay = GameLoad.Act = GameLoad.stMove = GameLoad.useIt = false;
+                    PopupCtr2.resetFlags();
                     SceneManager.LoadScene(rest);
                     Driver.Wait(0.5f);
                     break;

@@ -162,7 +162,7 @@ public class PopupCtr2 : MonoBehaviour {
 	}
 
 	// Each mode builds its board only while lok is false.
-	void resetFlags()
+	public static void resetFlags()
 	{
 		GameLoad.lok = false;
 		GameLoad.onPlay = false;

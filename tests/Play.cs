@@ -21,7 +21,7 @@ namespace Tests
             End();
             PlayerLoop.Reset();
             UnityEngine.Random.InitState(1);
-            GameLoad.lok = GameLoad.Act = GameLoad.stMove = GameLoad.onPlay = GameLoad.useIt = false;
+            PopupCtr2.resetFlags();
             Scenes.RegisterAll();
             data = Path.Combine(Path.GetTempPath(), "blockgame-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
