@@ -1057,7 +1057,7 @@ public class GameMatch3 : MonoBehaviour
                 }
                 ssdw = ssww = tuX;
                 ssfg = ssds = tuY2;
-                for (int k = 0; k < thd2 -1 ; k++)
+                for (int k = 0; k < thd2 ; k++)
                 {
                     if (ssdw > 0 && ssfg < _h - 1)
                     {

@@ -1136,7 +1136,7 @@ public class GameMixLine : MonoBehaviour
                 tii = Random.Range(2, 5);
             }
             effCombo.GetComponent<effComboCtr>()._runAnim(sw,tii);
-            _nCb = 0;
+            _nCb = 1;
         }
         else
         {

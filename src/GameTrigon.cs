@@ -509,10 +509,10 @@ public class GameTrigon : MonoBehaviour
                 int han = arChHol.Length / 2;
                 PopupCtr2.instan.onUiText(arSqr[int.Parse(arChHol[han])].transform.position, arChHol.Length);
                 conSco += cng[i];
-                // One coroutine is started per cleared line. Each clears every cleared line step
-                // by step, so the same cell can be emptied more than once; this does no harm.
-                StartCoroutine(offSqr(0));
             }
+            // One coroutine clears every cleared line step by step, then deals and checks for game
+            // over once.
+            StartCoroutine(offSqr(0));
         }
         else
         {

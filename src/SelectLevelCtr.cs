@@ -119,7 +119,7 @@ public class SelectLevelCtr : MonoBehaviour
 
 		// num1 is the index of the last page. For example, nMax=40 gives pages 0..2, with one page
 		// dot each.
-		num1 = nMax / 16;//tính số trang
+		num1 = (nMax - 1) / 16;//tính số trang
 
 		num2 = arStatusLv.Length;//số lv hộp
 
