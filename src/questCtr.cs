@@ -64,51 +64,51 @@ public class questCtr : MonoBehaviour {
 
 
         // rows is the longest quest list among the modes. The arrays are sized colum*rows, but
-        // only unclaimed quests fill them, and zx counts those.
+        // only unclaimed quests fill them, and nTab counts those.
         int colum = dtQuast.arNameOb.Length;
         int rows = 0;
         for(int i=0;i<colum;i++)
         {
-            string[] xxx = dtQuast.arNameOb[i].Split(char.Parse("-"));
+            string[] arQuest = dtQuast.arNameOb[i].Split(char.Parse("-"));
 
-            if(xxx.Length > rows)
+            if(arQuest.Length > rows)
             {
-                rows = xxx.Length;
+                rows = arQuest.Length;
             }     
         }
         arTabDo = new GameObject[colum * rows]; 
-        GameObject[] ab = new GameObject[colum * rows]; 
-        GameObject[] ac = new GameObject[colum * rows]; 
+        GameObject[] arReady = new GameObject[colum * rows]; 
+        GameObject[] arWait = new GameObject[colum * rows]; 
 
-        int zx = 0;
-        int not1 = 0;
-        int not2 = 0;
+        int nTab = 0;
+        int nReady = 0;
+        int nWait = 0;
         // Rows in the outer loop and modes in the inner loop interleave the modes: the first quest
         // of each mode comes first, then the second of each, and so on.
         for (int r=0;r<rows;r++)
         {
             for (int c=0;c<colum;c++)
             {
-                string[] xx = dtQuast.arNameOb[c].Split(char.Parse("-"));
+                string[] arQuest = dtQuast.arNameOb[c].Split(char.Parse("-"));
 
-                bool bf = true;
-                if(r < xx.Length)
+                bool unclaimed = true;
+                if(r < arQuest.Length)
                 {
-                    string[] ax = xx[r].Split(char.Parse(","));
+                    string[] quest = arQuest[r].Split(char.Parse(","));
                     
                     if(chA)
                     {
                         for(int i=0;i<ar.Length;i++)
                         {
-                            if(ax[0] == ar[i])
+                            if(quest[0] == ar[i])
                             {
-                                bf = false;
+                                unclaimed = false;
                                 i = 100;
                             }
                         }
                     }
                 
-                    if(bf)
+                    if(unclaimed)
                     {
                         GameObject ob = Instantiate(prTabBg);
 
@@ -124,24 +124,24 @@ public class questCtr : MonoBehaviour {
                             
                          });     
 
-                        ob.transform.GetChild(1).GetComponent<Text>().text = "Get " + ax[1] + tex(c);
-                        ob.transform.GetChild(2).GetComponent<Text>().text = "+" + ax[2]+ " COIN";
+                        ob.transform.GetChild(1).GetComponent<Text>().text = "Get " + quest[1] + tex(c);
+                        ob.transform.GetChild(2).GetComponent<Text>().text = "+" + quest[2]+ " COIN";
 
 
                         // A quest is claimable once the best result reaches the target. bes
                         // returns 0 for column 5, so a match3 quest with a positive target is
                         // never ready.
-                        if(int.Parse(ax[1])<= bes(c))
+                        if(int.Parse(quest[1])<= bes(c))
                         {
                             ob.GetComponent<Image>().sprite = bgIcon[1];
 
                             ob.transform.GetChild(0).GetComponent<Image>().sprite = imBt[1];
 
-                            ab[not1] = ob;
-                            not1++;
-                            // The name encodes state-zx-column-id-coin, and xetClick splits it on
+                            arReady[nReady] = ob;
+                            nReady++;
+                            // The name encodes state-nTab-column-id-coin, and xetClick splits it on
                             // "-". Quest ids and coin values must therefore contain no "-".
-                            ob.name = (1)+"-"+(zx)+"-"+ (c)+"-"+ax[0]+"-"+ax[2];
+                            ob.name = (1)+"-"+(nTab)+"-"+ (c)+"-"+quest[0]+"-"+quest[2];
                         }
                         else
                         {
@@ -149,13 +149,13 @@ public class questCtr : MonoBehaviour {
 
                             ob.transform.GetChild(0).GetComponent<Image>().sprite = imBt[0];
 
-                            ac[not2] = ob;
-                            not2++;
-                            ob.name = (0)+"-"+(zx)+"-"+ (c)+"-"+ax[0]+"-"+ax[2];
+                            arWait[nWait] = ob;
+                            nWait++;
+                            ob.name = (0)+"-"+(nTab)+"-"+ (c)+"-"+quest[0]+"-"+quest[2];
                         }
 
-                        arTabDo[zx] = ob;
-                        zx++;
+                        arTabDo[nTab] = ob;
+                        nTab++;
                     }
                     
                 }
@@ -163,44 +163,44 @@ public class questCtr : MonoBehaviour {
             }
         }
 
-        // Claimable rows (ab) are parented first, then the rest (ac), so ready quests sit at the
-        // top. no restarts at 0 when the switch happens.
+        // Claimable rows (arReady) are parented first, then the rest (arWait), so ready quests sit
+        // at the top. no restarts at 0 when the switch happens.
         int no = 0;
-        bool bol = true;
+        bool onReady = true;
 
-        if(not1 <=0) bol = false;
-        if((not1 + not2)>0)
+        if(nReady <=0) onReady = false;
+        if((nReady + nWait)>0)
         {
-            for(int i=0;i<not1 + not2;i++)
+            for(int i=0;i<nReady + nWait;i++)
             {
-                if(bol)
+                if(onReady)
                 {
-                    if(not1 > 0)
+                    if(nReady > 0)
                     {
-                        ab[no].transform.SetParent(boxTab.transform);
-                        ab[no].transform.localScale = Vector3.one;
+                        arReady[no].transform.SetParent(boxTab.transform);
+                        arReady[no].transform.localScale = Vector3.one;
                         no++;
-                        if(no>=not1)
+                        if(no>=nReady)
                         {
-                            bol = false;
+                            onReady = false;
                             no = 0;
                         }
                     }
                 }
                 else
                 {
-                    ac[no].transform.SetParent(boxTab.transform);
-                    ac[no].transform.localScale = Vector3.one;
+                    arWait[no].transform.SetParent(boxTab.transform);
+                    arWait[no].transform.localScale = Vector3.one;
                     no++;
                 }
             }
             
-            // Each row is 160 high, with a minimum of 5 rows. For example, zx=8 gives height 1280
-            // and y -640; zx=2 gives 800 and -400.
-            if(zx < 5) zx=5;
-            boxTab.GetComponent<RectTransform>().sizeDelta = new Vector2(100,160*zx);
+            // Each row is 160 high, with a minimum of 5 rows. For example, nTab=8 gives height 1280
+            // and y -640; nTab=2 gives 800 and -400.
+            if(nTab < 5) nTab=5;
+            boxTab.GetComponent<RectTransform>().sizeDelta = new Vector2(100,160*nTab);
 
-            boxTab.transform.localPosition = new Vector3(0,-(160*zx/2),0);        
+            boxTab.transform.localPosition = new Vector3(0,-(160*nTab/2),0);        
         }
         else
         {
@@ -247,60 +247,60 @@ public class questCtr : MonoBehaviour {
     /// </summary>
     private int bes(int sw)
     {
-        int a = 0;
+        int best = 0;
         switch(sw)
         {
             case 0:
-                a = PlayerPrefs.GetInt(GameLoad._BEST_ENDLESS);
+                best = PlayerPrefs.GetInt(GameLoad._BEST_ENDLESS);
                 break;
             case 1:
-                a = FScript.allStar();
+                best = FScript.allStar();
                 break;
             case 2:
-                a = PlayerPrefs.GetInt(GameLoad._BEST_MERGE);
+                best = PlayerPrefs.GetInt(GameLoad._BEST_MERGE);
                 break;
             case 3:
-                a = PlayerPrefs.GetInt(GameLoad._BEST_TRIGON);
+                best = PlayerPrefs.GetInt(GameLoad._BEST_TRIGON);
                 break;
             case 4:
-                a = PlayerPrefs.GetInt(GameLoad._BEST_MIXLINE);
+                best = PlayerPrefs.GetInt(GameLoad._BEST_MIXLINE);
                 break;
         }
 
-        return a;
+        return best;
     }
     
 	void xetClick(string nameBt)
 	{
 
-		string[] bg = nameBt.Split(char.Parse("-"));
+		string[] arName = nameBt.Split(char.Parse("-"));
 
         // State 1 means ready: the row is marked claimed, its button is disabled, the id is
         // recorded and coins are added.
-        if(int.Parse(bg[0]) ==  1)
+        if(int.Parse(arName[0]) ==  1)
         {
-            arTabDo[int.Parse(bg[1])].GetComponent<Image>().sprite = bgIcon[2];
-            arTabDo[int.Parse(bg[1])].transform.GetChild(0).GetComponent<Image>().sprite = imBt[2];
+            arTabDo[int.Parse(arName[1])].GetComponent<Image>().sprite = bgIcon[2];
+            arTabDo[int.Parse(arName[1])].transform.GetChild(0).GetComponent<Image>().sprite = imBt[2];
 
-            arTabDo[int.Parse(bg[1])].transform.GetChild(0).GetComponent<Button>().enabled = false;
+            arTabDo[int.Parse(arName[1])].transform.GetChild(0).GetComponent<Button>().enabled = false;
 
             if(PlayerPrefs.GetString(GameLoad._QUEST)!= string.Empty)
             {
                 // A comma is added only between ids, so the stored string splits back cleanly in
                 // creTabClick.
-                PlayerPrefs.SetString(GameLoad._QUEST,PlayerPrefs.GetString(GameLoad._QUEST) + "," + bg[3]);
+                PlayerPrefs.SetString(GameLoad._QUEST,PlayerPrefs.GetString(GameLoad._QUEST) + "," + arName[3]);
             }
             else  
             {   
-                PlayerPrefs.SetString(GameLoad._QUEST,PlayerPrefs.GetString(GameLoad._QUEST) + bg[3]);
+                PlayerPrefs.SetString(GameLoad._QUEST,PlayerPrefs.GetString(GameLoad._QUEST) + arName[3]);
             }
 
 
             FScript._play(AudioCtr.instance.getCoin);
-            PlayerPrefs.SetInt(GameLoad._COIN, PlayerPrefs.GetInt(GameLoad._COIN) + int.Parse(bg[4]));
+            PlayerPrefs.SetInt(GameLoad._COIN, PlayerPrefs.GetInt(GameLoad._COIN) + int.Parse(arName[4]));
 
 
-           PopupCtr2.instan.callNotifyPn("You receive "+ bg[4]+" coin!");
+           PopupCtr2.instan.callNotifyPn("You receive "+ arName[4]+" coin!");
 
             PopupCtr2.instan.updTextCoin();
             _onClk = false;
@@ -311,7 +311,7 @@ public class questCtr : MonoBehaviour {
         {
             FScript._play(AudioCtr.instance.buttonClick);
             // For a quest that is not ready, the mode column is handed to the popup as msce.
-            PopupCtr2.instan.msce = int.Parse(bg[2]);
+            PopupCtr2.instan.msce = int.Parse(arName[2]);
             PopupCtr2.instan.xetXacNhan();
         }
 	}
