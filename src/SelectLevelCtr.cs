@@ -52,9 +52,9 @@ public class SelectLevelCtr : MonoBehaviour
 	private int nMax;
 
 
-	private int num1; //soDienaLevelgame
+	private int lastPage; //soDienaLevelgame
 
-	private int num2; //soDienaLevelName
+	private int nOpen; //soDienaLevelName
 
 	private int _nd;
 
@@ -117,17 +117,17 @@ public class SelectLevelCtr : MonoBehaviour
 
 		nMax = GameLoad.arLevelGame[lvBt].arLevel.Length;//mang lv bàn game
 
-		// num1 is the index of the last page. For example, nMax=40 gives pages 0..2, with one page
+		// lastPage is the index of the last page. For example, nMax=40 gives pages 0..2, with one page
 		// dot each.
-		num1 = (nMax - 1) / 16;//tính số trang
+		lastPage = (nMax - 1) / 16;//tính số trang
 
-		num2 = arStatusLv.Length;//số lv hộp
+		nOpen = arStatusLv.Length;//số lv hộp
 
-		int dem = num2 / 16;//14/16=1
+		int dem = nOpen / 16;//14/16=1
 
 		// Multiples of 16 step back one page so the newest level stays on the page it belongs to.
-		// For example, num2=32 gives page 1.
-		if(num2==16 || num2==32 || num2==48 || num2==64 || num2==80 || num2==96 ||num2==112)
+		// For example, nOpen=32 gives page 1.
+		if(nOpen==16 || nOpen==32 || nOpen==48 || nOpen==64 || nOpen==80 || nOpen==96 ||nOpen==112)
 		{
 			dem--;
 		}
@@ -141,10 +141,10 @@ public class SelectLevelCtr : MonoBehaviour
         int add=0;
         // When the status list is longer than the number of levels, the current level is clamped
         // to the last one.
-        if(num2>nMax) add = 1;
+        if(nOpen>nMax) add = 1;
 
 
-		GamePuzzle._level = num2-add;
+		GamePuzzle._level = nOpen-add;
 
 		if (!GameLoad.lok)
 		{
@@ -162,8 +162,8 @@ public class SelectLevelCtr : MonoBehaviour
 	        }
 	    }
 
-		arChamOLeve = new GameObject[num1+1];
-		for(int i=0;i<num1+1;i++)
+		arChamOLeve = new GameObject[lastPage+1];
+		for(int i=0;i<lastPage+1;i++)
 		{
 		   arChamOLeve[i] = Instantiate(prImCham);
            arChamOLeve[i].transform.SetParent(boxCh.transform);
@@ -204,9 +204,9 @@ public class SelectLevelCtr : MonoBehaviour
 					string so =""+(_nd+1);
 					if((_nd+1) < 10) so = "0"+(_nd+1);
 					
-					// Levels before num2-1 are cleared and show their stored status. num2-1 is the
+					// Levels before nOpen-1 are cleared and show their stored status. nOpen-1 is the
 					// current level, and later ones are locked.
-					if(_nd < num2-1)
+					if(_nd < nOpen-1)
 					{
 						arOlv[nn].GetComponent<Image>().sprite = arOmau[2];
 						arOlv[nn].GetComponent<imLevelCtr>().configImg(int.Parse(arStatusLv[_nd]),_nd+1);
@@ -215,7 +215,7 @@ public class SelectLevelCtr : MonoBehaviour
 						arOlv[nn].transform.GetChild(1).gameObject.SetActive(false);
 					}
 
-					if(_nd == num2-1)
+					if(_nd == nOpen-1)
 					{
 						arOlv[nn].GetComponent<Image>().sprite = arOmau[1];
 						arOlv[nn].GetComponent<imLevelCtr>().configImg(0,_nd+1);
@@ -224,7 +224,7 @@ public class SelectLevelCtr : MonoBehaviour
 						arOlv[nn].transform.GetChild(0).gameObject.SetActive(false);
 					}
 					
-					if(_nd >= num2)
+					if(_nd >= nOpen)
 					{
 	                    arOlv[nn].GetComponent<Image>().sprite = arOmau[0];
 	                    arOlv[nn].GetComponent<imLevelCtr>().configImg(0, 0);
@@ -264,7 +264,7 @@ public class SelectLevelCtr : MonoBehaviour
 		}
 		else
 		{
-			if(page<num1)
+			if(page<lastPage)
 			{	
 				page++;
 				CreateP2();

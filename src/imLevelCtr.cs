@@ -33,11 +33,11 @@ public class imLevelCtr : MonoBehaviour
             {
                 if (i<numStar)
                 {
-                    (transform.GetChild(0).transform.GetChild(i).GetComponent<Image>() as Graphic).color = Color.yellow;
+                    transform.GetChild(0).transform.GetChild(i).GetComponent<Image>().color = Color.yellow;
                 }
                 else
                 {
-                    (transform.GetChild(0).transform.GetChild(i).GetComponent<Image>() as Graphic).color = cl;
+                    transform.GetChild(0).transform.GetChild(i).GetComponent<Image>().color = cl;
                 }
             }
         }
