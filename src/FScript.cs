@@ -34,14 +34,6 @@ public static class FScript {
 	}
 
 	/// <summary>
-	/// The puzzle piece part on layer layerName at point, or null.
-	/// </summary>
-	public static GameObject sarchOb(Vector2 point, string layerName)
-	{
-		return _checkLayer(point, layerName);
-	}
-
-	/// <summary>
 	/// The sum of the stars stored in the three puzzle status strings.
 	/// </summary>
 	public static int allStar()

@@ -98,7 +98,7 @@ public class GamePuzzle : MonoBehaviour {
 
            if (Input.GetMouseButtonDown(0) && GameLoad.onPlay)
            {
-                GameObject ob = FScript.sarchOb(Camera.main.ScreenToWorldPoint(Input.mousePosition), "BlMove");
+                GameObject ob = FScript._checkLayer(Camera.main.ScreenToWorldPoint(Input.mousePosition), "BlMove");
 
                 if (ob != null)
                 {
@@ -318,9 +318,8 @@ public class GamePuzzle : MonoBehaviour {
 
         for (int a = 0; a < CoutBlock; a++)
         { 
-              // For piece a+1: i1/j1 hold the min/max column and i2/j2 the min/max row, despite
-              // the names; mo counts its cells.
-              int i1 = sz, i2 = sz, j1=0, j2=0;
+              // For piece a+1: the min/max column and row of its cells; mo counts them.
+              int minCol = sz, minRow = sz, maxCol=0, maxRow=0;
               byte mo = 0;
               for (int i = 0; i < sz; i++)
               {
@@ -330,24 +329,24 @@ public class GamePuzzle : MonoBehaviour {
                        // cc; a 10x10 grid holds at most 100.
                        if (arSQR[i, j].activeInHierarchy && arSQR[i, j].GetComponent<SqrCtr>().COL == (a + 1))
                        {
-                           if (i < i1)
+                           if (i < minCol)
                            {
-                               i1 = i;
+                               minCol = i;
                            }
 
-                           if (i > j1)
+                           if (i > maxCol)
                             {
-                                j1 = i;
+                                maxCol = i;
                             }
 
-                            if (j < i2)
+                            if (j < minRow)
                             {
-                                i2 = j;
+                                minRow = j;
                             }
 
-                            if (j > j2)
+                            if (j > maxRow)
                             {
-                                j2 = j;
+                                maxRow = j;
                             }
                             mo++;
                        }
@@ -358,14 +357,14 @@ public class GamePuzzle : MonoBehaviour {
             // columns 3..5 gives spx = _Space*2/2 = _Space.
             float spx = 0, spy = 0;
             //canh giua bg block
-            if (j1 - i1 > 0)
+            if (maxCol - minCol > 0)
             {
-                spx = GameLoad._Space * (j1 - i1) / 2;
+                spx = GameLoad._Space * (maxCol - minCol) / 2;
             }
 
-            if (j2 - i2 > 0)
+            if (maxRow - minRow > 0)
             {
-                spy = GameLoad._Space * (j2 - i2) / 2;
+                spy = GameLoad._Space * (maxRow - minRow) / 2;
             }
 
             GameObject blObj = new GameObject();
@@ -378,9 +377,9 @@ public class GamePuzzle : MonoBehaviour {
             blObj.GetComponent<BlockLayout>().myChild = new GameObject[mo];
             blObj.GetComponent<BlockLayout>().arBG = new GameObject[mo];
 
-            // arSQR[i1, i2] is the top-left corner of the piece's bounding box, which may itself
-            // be an empty cell of another piece.
-            blObj.transform.position = new Vector3(arSQR[i1, i2].transform.position.x + spx, arSQR[i1, i2].transform.position.y - spy, 0);
+            // arSQR[minCol, minRow] is the top-left corner of the piece's bounding box, which may
+            // itself be an empty cell of another piece.
+            blObj.transform.position = new Vector3(arSQR[minCol, minRow].transform.position.x + spx, arSQR[minCol, minRow].transform.position.y - spy, 0);
             byte cc = 0;
             for (int i = 0; i < sz; i++)
             {
@@ -460,7 +459,7 @@ public class GamePuzzle : MonoBehaviour {
                 ns = 3;
                 // The progress slider drops by 1/(CoutBlock*2+step) for each successful drop; with
                 // 5 pieces and step 3 that is 1/13 per drop.
-                idxSlider -= (float)1 / (float)(CoutBlock * 2 + step);
+                idxSlider -= 1f / (CoutBlock * 2 + step);
 
                 PopupCtr2.instan.getUiTopPuz("", idxSlider);
             }
