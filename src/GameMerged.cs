@@ -33,7 +33,7 @@ public class GameMerged : MonoBehaviour {
   private float tmi = 0.07f;
   private GameObject[] arEatBl;
   private int sCh, cEat;
-  private int uui;
+  private int idxMove;
   private Text destroyTx;
 
   private void Awake()
@@ -91,25 +91,25 @@ public class GameMerged : MonoBehaviour {
         // While dragging, the piece sits 1.5 units above the finger so it can be seen, and the
         // cells under it light up only if all are empty.
         BLOCK.transform.position = new Vector3( Camera.main.ScreenToWorldPoint( Input.mousePosition ).x, Camera.main.ScreenToWorldPoint( Input.mousePosition ).y + 1.5f, BLOCK.transform.position.z );
-        bool okok = true;
+        bool ok = true;
         for(int i = 0; i < mch; i++)
         {
           GameObject obja = FScript._checkLayer( arChild[i].transform.position, "SQR" );
           if (obja == null)
           {
-            okok = false;
+            ok = false;
           }
           else
           {
             if(obja.GetComponent<SqrCtr>().COL > 0)
             {
-              okok = false;
+              ok = false;
             }
             arO[i] = obja;
           }
           
         }
-        if (okok)
+        if (ok)
         {
           for (int i = 0; i < mch; i++)
           {
@@ -148,7 +148,7 @@ public class GameMerged : MonoBehaviour {
 
   void setUp()
   {
-    int _num = 0; bool donekt = false;
+    int nFree = 0; bool donekt = false;
     if (move)
     {
       for(int i = 0; i < mch; i++)
@@ -158,19 +158,19 @@ public class GameMerged : MonoBehaviour {
         {
           if (obja.GetComponent<SqrCtr>().COL == 0)
           {
-            arOb[_num] = obja;
-            _num++;
+            arOb[nFree] = obja;
+            nFree++;
           }
         }
       }
       // The drop is valid only if every tile lands on an empty cell; otherwise sUp2 returns the
       // piece.
-      if(mch == _num)//set sqr
+      if(mch == nFree)//set sqr
       {
         donekt = true;
         Fir = true; nS1 = 0;
         int stx = int.Parse( arChild[0].transform.GetChild( 0 ).GetComponent<Text>().text );
-        for (int i = 0; i < _num; i++)
+        for (int i = 0; i < nFree; i++)
         {
           int stx2 = int.Parse( arChild[i].transform.GetChild( 0 ).GetComponent<Text>().text );//gia tri child
           arOb[i].GetComponent<SqrCtr>().setConfigSqr( stx2 );//set gia tri child cho o dc chon
@@ -265,7 +265,7 @@ public class GameMerged : MonoBehaviour {
         yokt = true;
       }
     }
-    int num = 0;
+    int idx = 0;
     if (yokt)
     {
       arSBL = PlayerPrefs.GetString( GameLoad._BLOCKMOVE_MERGE ).Split( char.Parse( "," ) );
@@ -289,17 +289,17 @@ public class GameMerged : MonoBehaviour {
           arSQR[i, i2].transform.localScale = Vector3.one;
           arSQR[i, i2].transform.position = new Vector3( arSQR[i, i2].transform.position.x, arSQR[i, i2].transform.position.y, 0 );
           arSQR[i, i2].GetComponent<SqrCtr>().setXY( i, i2 );
-          arUiMove[num] = Instantiate( uiImg, transform.position, Quaternion.identity );
-          arUiMove[num].transform.SetParent( UiC1.transform.GetChild( 2 ).transform );
-          arUiMove[num].transform.localScale = Vector3.one;
+          arUiMove[idx] = Instantiate( uiImg, transform.position, Quaternion.identity );
+          arUiMove[idx].transform.SetParent( UiC1.transform.GetChild( 2 ).transform );
+          arUiMove[idx].transform.localScale = Vector3.one;
           // Only the first two passes create the two tile slots of the piece.
-          if (num < 2)
+          if (idx < 2)
           {
-            arChild[num] = Instantiate( uiImg, new Vector2( _blok.transform.position.x, _blok.transform.position.y + GameLoad._Space / 2 - (num * GameLoad._Space) ), Quaternion.identity );
-            arChild[num].transform.SetParent( _blok.transform );
-            arChild[num].transform.localScale = Vector3.one;
-            arChild[num].transform.localPosition = new Vector3( arChild[num].transform.localPosition.x, arChild[num].transform.localPosition.y, 0 );
-            arChild[num].GetComponent<Image>().color = Color.clear;
+            arChild[idx] = Instantiate( uiImg, new Vector2( _blok.transform.position.x, _blok.transform.position.y + GameLoad._Space / 2 - (idx * GameLoad._Space) ), Quaternion.identity );
+            arChild[idx].transform.SetParent( _blok.transform );
+            arChild[idx].transform.localScale = Vector3.one;
+            arChild[idx].transform.localPosition = new Vector3( arChild[idx].transform.localPosition.x, arChild[idx].transform.localPosition.y, 0 );
+            arChild[idx].GetComponent<Image>().color = Color.clear;
           }
         }
         else
@@ -307,17 +307,17 @@ public class GameMerged : MonoBehaviour {
           arSQR[i, i2].GetComponent<SqrCtr>().setConfigSqr( 0 );
         }
         
-        arUiMove[num].SetActive( false );
+        arUiMove[idx].SetActive( false );
         
         if (yokt)
         {
-          int valueSQ = int.Parse( arSSQ[num] );
+          int valueSQ = int.Parse( arSSQ[idx] );
           if (valueSQ > 0)
           {
             arSQR[i, i2].GetComponent<SqrCtr>().setConfigSqr( valueSQ );
           }
         }
-        num += 1;
+        idx += 1;
         
       }
     }
@@ -356,23 +356,23 @@ public class GameMerged : MonoBehaviour {
 
   void setNewBlock()
   {
-    int vvv = checkDK();
+    int room = checkDK();
     // A two-tile piece is offered only when two touching empty cells exist; otherwise a single
     // tile is given, and with no empty cell the game ends.
-    if (vvv > 1)
+    if (room > 1)
     {
       mch = arCountId[ndem];
     }
     else
     {
       mch = 1;
-      if (vvv < 1)
+      if (room < 1)
       {
         UiC1.transform.GetChild( 3 ).transform.GetChild( 4 ).gameObject.SetActive( true );
         UiC1.transform.GetChild( 3 ).transform.GetChild( 1 ).gameObject.SetActive( false );
         GameLoad.Act = true;
-        int suu = PlayerPrefs.GetInt( GameLoad._SOUND );
-        if (suu == 3 || suu == 1)
+        int sound = PlayerPrefs.GetInt( GameLoad._SOUND );
+        if (sound == 3 || sound == 1)
         {
           AudioCtr.instance.audioSo.Stop();
         }
@@ -425,7 +425,7 @@ public class GameMerged : MonoBehaviour {
     {
       UiC1.transform.GetChild( 3 ).transform.GetChild( 1 ).gameObject.SetActive( true );
     }
-    if (vvv > 0)
+    if (room > 0)
     {
       saveGM();
     }
@@ -441,7 +441,7 @@ public class GameMerged : MonoBehaviour {
       } );
       arCountId[0] = arCountId[1] = arCountId[3] = arCountId[4] = arCountId[5] = arCountId[7] = arCountId[9] = 2;
       arCountId[2] = arCountId[6] = arCountId[8] = 1;
-    } else if(vvv > 0)
+    } else if(room > 0)
     {
       Invoke( "calOnPlay", 0.3f );
     }
@@ -460,9 +460,9 @@ public class GameMerged : MonoBehaviour {
   /// </summary>
   int idRanD()
   {
-    int _num = Yd;
+    int lastYd = Yd;
     Yd = arRatio[Random.Range( 0, 18 )];
-    while (Yd == _num || Yd >= max)
+    while (Yd == lastYd || Yd >= max)
     {
       Yd = arRatio[Random.Range( 0, 18 )];
     }
@@ -526,7 +526,6 @@ public class GameMerged : MonoBehaviour {
       // shown sliding in by arUiMove.
       if(sCh > 2)//eat and up
       {
-        int IDa = arEatBl[0].GetComponent<SqrCtr>().COL;
         for(int i = 0; i < sCh - 1; i++)
         {
           arUiMove[i].SetActive( true );
@@ -537,9 +536,9 @@ public class GameMerged : MonoBehaviour {
           arEatBl[i + 1].transform.GetChild( 0 ).gameObject.SetActive( false );
         }
         _nCb++;
-        // handl counts uui down to -1, animating one tile per call through finishEat, and then
+        // handl counts idxMove down to -1, animating one tile per call through finishEat, and then
         // scores and raises the start cell.
-        uui = sCh - 2;
+        idxMove = sCh - 2;
         handl();
       }
       else
@@ -586,30 +585,29 @@ public class GameMerged : MonoBehaviour {
   }
 
   /// <summary>
-  /// With uui &gt;= 0 it moves one tile; its DOMove callback calls handl again. After the last tile
-  /// it scores and raises the number or explodes it.
+  /// With idxMove &gt;= 0 it moves one tile; its DOMove callback calls handl again. After the last
+  /// tile it scores and raises the number or explodes it.
   /// </summary>
   void handl()
   {
-    if (uui >= 0)
+    if (idxMove >= 0)
     {
-      int ttt = targ( uui );
-      finishEat( uui, arEatBl[ttt] );
-      uui--;
+      finishEat( idxMove, arEatBl[targ( idxMove )] );
+      idxMove--;
     }
     else
     {
       int IDll = arEatBl[0].GetComponent<SqrCtr>().COL;
-      int iw = IDll;
+      int perCell = IDll;
       // Numbers above 6 score as 10 per cell. Example: four 3s give 4*3 plus nS1 points.
       if (IDll > 6)
       {
-        iw = 10;
+        perCell = 10;
       }
-      int so = (sCh * iw) + nS1;
+      int so = (sCh * perCell) + nS1;
       addSco( so );
       PopupCtr2.instan.onUiText( new Vector3( arEatBl[0].transform.position.x,
-      arEatBl[0].transform.position.y + 0.4f, 0 ), (sCh * iw) + nS1 );
+      arEatBl[0].transform.position.y + 0.4f, 0 ), (sCh * perCell) + nS1 );
       nS1 = 0;
       if (IDll < 7)
       {
@@ -626,7 +624,7 @@ public class GameMerged : MonoBehaviour {
         {
           max = IDll + 2;
         }//so moi1
-        bool oo3 = true;//reset and move
+        bool recheck = true;//reset and move
         cEat = 0; sCh = 1;
         FScript._play( AudioCtr.instance.eatRow );
         if (mch > 0)
@@ -641,7 +639,7 @@ public class GameMerged : MonoBehaviour {
               arEatBl[0].GetComponent<SqrCtr>().CO = true;
               mch--;
               StartCoroutine( checkSame( arEatBl[0], 0.3f ) );
-              oo3 = false;
+              recheck = false;
             }
             
           }
@@ -653,12 +651,12 @@ public class GameMerged : MonoBehaviour {
               arEatBl[0].GetComponent<SqrCtr>().CO = true;
               mch--;
               StartCoroutine( checkSame( arEatBl[0], 0.3f ) );
-              oo3 = false;
+              recheck = false;
             }
             
           }
         }
-        if (oo3)
+        if (recheck)
         {
           arEatBl[0].GetComponent<SqrCtr>().CO = true;
           StartCoroutine( checkSame( arEatBl[0], 0.3f ) );
@@ -682,50 +680,50 @@ public class GameMerged : MonoBehaviour {
     int xx = arEatBl[0].GetComponent<SqrCtr>()._X, yy = arEatBl[0].GetComponent<SqrCtr>()._Y;
     int x2 = arEatBl[mn + 1].GetComponent<SqrCtr>()._X, y2 = arEatBl[mn + 1].GetComponent<SqrCtr>()._Y;
     int trng = 0;
-    bool oldold = false, quym = false;
-    // Setting i to -100 ends the loop at the first match; oldold keeps the later checks in the
+    bool found = false, nearMerge = false;
+    // Setting i to -100 ends the loop at the first match; found keeps the later checks in the
     // same pass from overwriting trng.
     for (int i = mn; i >= 0; i--)
     {
-      int xxxx = arEatBl[i].GetComponent<SqrCtr>()._X, yyyy = arEatBl[i].GetComponent<SqrCtr>()._Y;
+      int xi = arEatBl[i].GetComponent<SqrCtr>()._X, yi = arEatBl[i].GetComponent<SqrCtr>()._Y;
 
       if (x2 + 1 == xx && y2 == yy)
       {
-        quym = true; oldold = true;trng = i; i = -100;
+        nearMerge = true; found = true;trng = i; i = -100;
       }
-      if (!oldold && y2 + 1 == yy && x2 == xx)
+      if (!found && y2 + 1 == yy && x2 == xx)
       {
-        quym = true; oldold = true; trng = i; i = -100;
+        nearMerge = true; found = true; trng = i; i = -100;
       }
-      if (!oldold && x2 - 1 == xx && y2 == yy)
+      if (!found && x2 - 1 == xx && y2 == yy)
       {
-        quym = true; oldold = true; trng = i; i = -100;
+        nearMerge = true; found = true; trng = i; i = -100;
       }
-      if (!oldold && y2 - 1 == yy && x2 == xx)
+      if (!found && y2 - 1 == yy && x2 == xx)
       {
-        quym = true; oldold = true; trng = i; i = -100;
+        nearMerge = true; found = true; trng = i; i = -100;
       }
 
-      if (!oldold && x2 + 1 == xxxx && y2 == yyyy)
+      if (!found && x2 + 1 == xi && y2 == yi)
       {
-        oldold = true; trng = i; i = -100;
+        found = true; trng = i; i = -100;
       }
-      if (!oldold && y2 + 1 == yyyy && x2 == xxxx)
+      if (!found && y2 + 1 == yi && x2 == xi)
       {
-        oldold = true; trng = i; i = -100;
+        found = true; trng = i; i = -100;
       }
-      if (!oldold && x2 - 1 == xxxx && y2 == yyyy)
+      if (!found && x2 - 1 == xi && y2 == yi)
       {
-        oldold = true; trng = i; i = -100;
+        found = true; trng = i; i = -100;
       }
-      if (!oldold && y2 - 1 == yyyy && x2 == xxxx)
+      if (!found && y2 - 1 == yi && x2 == xi)
       {
-        oldold = true; trng = i; i = -100;
+        found = true; trng = i; i = -100;
       }
     }
     // Touching the merge cell wins over touching any other entry, so the tile slides straight into
     // the cell that grows.
-    if(oldold && quym)
+    if(found && nearMerge)
     {
       trng = 0;
     }
@@ -765,12 +763,12 @@ public class GameMerged : MonoBehaviour {
   {
     effStar.SetActive( true );
     effStar.transform.position = arEatBl[0].transform.position;
-    bool uuu = _nCb < 2;
-    if (!uuu)
+    bool first = _nCb < 2;
+    if (!first)
     {
       numCoin = Random.Range( 2, 5 );//randomCoin
     }
-    effStar.GetComponent<effStarCtr>()._runAnim( uuu );
+    effStar.GetComponent<effStarCtr>()._runAnim( first );
     int pv1 = 0, pv2 = sz, pv3 = 0, pv4 = sz;//bien
     // The > 0 test means index 1 also leaves the lower bound at 0, and the area still starts at
     // column 0.
@@ -808,17 +806,17 @@ public class GameMerged : MonoBehaviour {
   /// </summary>
   int checkDK()
   {
-    int huy = 0;
-    bool ddw = false;
+    int room = 0;
+    bool pair = false;
     for (int i = 0; i < sz; i++)
     {
       for(int i2 = 0; i2 < sz; i2++)
       {
-        if (huy < 1 && arSQR[i,i2].GetComponent<SqrCtr>().COL == 0)
+        if (room < 1 && arSQR[i,i2].GetComponent<SqrCtr>().COL == 0)
         {
-          huy = 1;
+          room = 1;
         }
-        if (huy < 2)
+        if (room < 2)
         {
           if (arSQR[i, i2].GetComponent<SqrCtr>()._X + 1 < sz)
           {
@@ -826,48 +824,48 @@ public class GameMerged : MonoBehaviour {
             {
               if (arSQR[i + 1, i2].GetComponent<SqrCtr>().COL == 0)
               {
-                ddw = true; huy = 2;
+                pair = true; room = 2;
               }
             }
           }
-          if (!ddw && arSQR[i, i2].GetComponent<SqrCtr>()._Y - 1 >= 0)
+          if (!pair && arSQR[i, i2].GetComponent<SqrCtr>()._Y - 1 >= 0)
           {
             if (arSQR[i, i2].GetComponent<SqrCtr>().COL == 0)
             {
               if (arSQR[i, i2 - 1].GetComponent<SqrCtr>().COL == 0)
               {
-                ddw = true; huy = 2;
+                pair = true; room = 2;
               }
             }
           }
-          if (!ddw && arSQR[i, i2].GetComponent<SqrCtr>()._X - 1 >= 0)
+          if (!pair && arSQR[i, i2].GetComponent<SqrCtr>()._X - 1 >= 0)
           {
             if (arSQR[i, i2].GetComponent<SqrCtr>().COL == 0)
             {
               if (arSQR[i - 1, i2].GetComponent<SqrCtr>().COL == 0)
               {
-                ddw = true; huy = 2;
+                pair = true; room = 2;
               }
             }
           }
-          if (!ddw && arSQR[i, i2].GetComponent<SqrCtr>()._Y + 1 < sz)
+          if (!pair && arSQR[i, i2].GetComponent<SqrCtr>()._Y + 1 < sz)
           {
             if (arSQR[i, i2].GetComponent<SqrCtr>().COL == 0)
             {
               if (arSQR[i, i2 + 1].GetComponent<SqrCtr>().COL == 0)
               {
-                ddw = true; huy = 2;
+                pair = true; room = 2;
               }
             }
           }
         }
-        if (ddw)
+        if (pair)
         {
           i2 = 100; i = 100;
         }
       }
     }
-    return huy;
+    return room;
   }
   void deleteBlock(bool kt)
   {
