@@ -58,8 +58,7 @@ public class GameTrigon : MonoBehaviour
         {
             instance = this;
         }
-        CanvasScaler caS = Uid1.GetComponent<CanvasScaler>();
-        caS.matchWidthOrHeight = GameLoad.CM;
+        Uid1.GetComponent<CanvasScaler>().matchWidthOrHeight = GameLoad.CM;
     }
 
     private void Start()
@@ -220,7 +219,7 @@ public class GameTrigon : MonoBehaviour
                 old = true;
             }
         }
-        int wh = 0, up = 0, ci = 0, dem = 0;
+        int oddRow = 0, down = 0, ci = 0, dem = 0;
         // _TableTrigon is a mask of 8 × 16 flags. Only "1" entries become cells, and they are
         // numbered in row order by dem, which gives the indices used by arCh, the save string and
         // the bomb pattern.
@@ -264,23 +263,22 @@ public class GameTrigon : MonoBehaviour
                         // Odd rows are shifted left by one step, and cells alternate between up
                         // and down triangles. Each down cell is rotated 180°, and its child is
                         // rotated back so it stays upright.
-                        if (wh > 0)
+                        if (oddRow > 0)
                         {
                             wx -= GameLoad._Space2;
                         }
-                        if (up == 1)
+                        if (down == 1)
                         {
                             hy += GameLoad._Space;
                         }
-                        Vector2 vt2 = new Vector2(boxSqr.transform.position.x - wx, boxSqr.transform.position.y + hy);
-                        arSqr[dem] = Instantiate(prSqr, vt2, Quaternion.identity);
+                        arSqr[dem] = Instantiate(prSqr, new Vector2(boxSqr.transform.position.x - wx, boxSqr.transform.position.y + hy), Quaternion.identity);
                         arSqr[dem].GetComponent<RectTransform>().SetParent(boxSqr.transform);
                         arSqr[dem].GetComponent<RectTransform>().localScale = Vector3.one;
                         arSqr[dem].transform.localPosition = new Vector3(arSqr[dem].transform.localPosition.x, arSqr[dem].transform.localPosition.y,0);
                         // The column index is stored for each cell; its parity is matched against
                         // the parity of a piece part in checkLay.
                         arSqr[dem].GetComponent<SqrTrigCtr>().chanLe = ii;
-                        if (up > 0)
+                        if (down > 0)
                         {
                             arSqr[dem].transform.localRotation = Quaternion.Euler(new Vector3(0, 0, 180));
                             arSqr[dem].transform.GetChild(1).transform.localRotation = Quaternion.Euler(new Vector3(0, 0, -180));
@@ -290,10 +288,10 @@ public class GameTrigon : MonoBehaviour
                     // without calling setConfigSqr.
                     if (old)
                     {
-                        int ok = int.Parse(a1[dem]);
-                        if (ok > 0)
+                        int col = int.Parse(a1[dem]);
+                        if (col > 0)
                         {
-                            arSqr[dem].GetComponent<SqrTrigCtr>().setConfigSqr(ok);
+                            arSqr[dem].GetComponent<SqrTrigCtr>().setConfigSqr(col);
                         }   
                     }
                     else
@@ -302,17 +300,17 @@ public class GameTrigon : MonoBehaviour
                     }                    
                     dem++;
                 }
-                up++;
-                if (up > 1)
+                down++;
+                if (down > 1)
                 {
-                    up = 0;
+                    down = 0;
                 }
                 ci++;
             }
-            wh++;
-            if (wh > 1)
+            oddRow++;
+            if (oddRow > 1)
             {
-                wh = 0;
+                oddRow = 0;
             }
         }
         PopupCtr2.instan.getIdxUiTop(true, Score);
@@ -355,8 +353,8 @@ public class GameTrigon : MonoBehaviour
             {
                 // A piece part fits only a cell whose column parity matches the number in the
                 // part's label, so a triangle cannot sit in a cell of the opposite orientation.
-                float nk = int.Parse(arOj[i].transform.GetChild(0).GetComponent<Text>().text) % 2;
-                float ny = ob2.GetComponent<SqrTrigCtr>().chanLe % 2;                    
+                int nk = int.Parse(arOj[i].transform.GetChild(0).GetComponent<Text>().text) % 2;
+                int ny = ob2.GetComponent<SqrTrigCtr>().chanLe % 2;                    
                 if (nk == ny && ob2.GetComponent<SqrTrigCtr>().COL<=0)
                 {
                     arO[cou] = ob2;
@@ -431,18 +429,18 @@ public class GameTrigon : MonoBehaviour
                     kcc = 13;
                     kc = 32;
                 }
-                int a_flag = Random.Range(kcc, kc);
-                while (a_flag == iSS[0] || a_flag == iSS[1] || a_flag == iSS[2])
+                int id = Random.Range(kcc, kc);
+                while (id == iSS[0] || id == iSS[1] || id == iSS[2])
                 {
-                    a_flag = Random.Range(kcc, kc);
+                    id = Random.Range(kcc, kc);
                 }
-                arBlockHold[i].GetComponent<blockHoldTrigCtr>().createBlockH(a_flag, demColor);
+                arBlockHold[i].GetComponent<blockHoldTrigCtr>().createBlockH(id, demColor);
                 demColor++;
                 if (demColor>5)
                 {
                     demColor = 0;
                 }
-                iSS[i] = a_flag;
+                iSS[i] = id;
             }
             setActImRota("all", true);   
         }
@@ -644,7 +642,6 @@ public class GameTrigon : MonoBehaviour
     private bool checkOver()
     {
         bool isOver = true;
-        bool chO = true;
         for (int i = 0; i < 3; i++)
         {
             if (arBlockHold[i].GetComponent<blockHoldTrigCtr>().Exist > 0)
@@ -653,7 +650,6 @@ public class GameTrigon : MonoBehaviour
                 {                    
                     arBlockHold[i].GetComponent<blockHoldTrigCtr>().setReturnB(1);
                     isOver = false;
-                    chO = false;
                 }
                 else
                 {
@@ -661,15 +657,15 @@ public class GameTrigon : MonoBehaviour
                 }
             }
         }
-        if (chO)
+        if (isOver)
         {
             for (int i = 0; i < 3; i++)
             {
                 if (arBlockHold[i].GetComponent<blockHoldTrigCtr>().Exist > 0)
                 {
                     int cbl = arBlockHold[i].GetComponent<blockHoldTrigCtr>()._blockCur;
-                    int ccc = xetBlockRota(cbl, true);
-                    for (int ii = 0; ii < lengRota[ccc]; ii++)
+                    int coM = xetBlockRota(cbl, true);
+                    for (int ii = 0; ii < lengRota[coM]; ii++)
                     {
                         cbl = xetBlockRota(cbl, false);
                         if (chOv(cbl))
@@ -690,7 +686,7 @@ public class GameTrigon : MonoBehaviour
     }
     private bool chOv(int curBl)
     {
-        bool chOv = false;
+        bool fits = false;
         // Each piece id maps to its possible positions, separated by "-". Ids 0 and 1 are
         // single-cell positions; higher ids list their cells separated by commas.
         string[] arChHolB = GameLoad.arChTrg[1].arNameOb[curBl].Split(char.Parse("-"));
@@ -715,11 +711,11 @@ public class GameTrigon : MonoBehaviour
             }
             if (ched)
             {
-                chOv = true;
+                fits = true;
                 i = 1000;
             }
         }
-        return chOv;
+        return fits;
     }
     /// <summary>
     /// Points are added to the queue in "more" and counted up by setScoTx. A new counter starts
@@ -893,18 +889,18 @@ public class GameTrigon : MonoBehaviour
     {
         for (int i = 0; i < 3; i++)
         {
-            int a_flag = Random.Range(0, 5);
-            while (a_flag == iSS[0] || a_flag == iSS[1] || a_flag == iSS[2])
+            int id = Random.Range(0, 5);
+            while (id == iSS[0] || id == iSS[1] || id == iSS[2])
             {
-                a_flag = Random.Range(0, 5);
+                id = Random.Range(0, 5);
             }
-            arBlockHold[i].GetComponent<blockHoldTrigCtr>().createBlockH(a_flag, demColor);
+            arBlockHold[i].GetComponent<blockHoldTrigCtr>().createBlockH(id, demColor);
             demColor++;
             if (demColor > 5)
             {
                 demColor = 0;
             }
-            iSS[i] = a_flag;
+            iSS[i] = id;
         }
         setActImRota("all", true);
         Invoke("chCreBlockH", 0.2f);
