@@ -133,11 +133,11 @@ public class GameMixLine : MonoBehaviour
         int ij = 0, dk = 0;
         for (int i = 0; i < 10; i++)
         {
-            bool jj = false;
+            bool altBg = false;
             // Odd columns start on the other sprite so the backgrounds form a checkerboard.
             if (i % 2 != 0)
             {
-                jj = true;
+                altBg = true;
             }
             for (int j = 0; j < 10; j++)
             {
@@ -150,15 +150,15 @@ public class GameMixLine : MonoBehaviour
                     arSqr[i, j].transform.SetParent(box1.transform);
                     arSqr[i, j].transform.localScale = Vector3.one;
                     arSqr[i, j].GetComponent<SqrLineCtr>().getName(i, j);
-                    if (!jj)
+                    if (!altBg)
                     {
                         arSqr[i, j].GetComponent<Image>().sprite = spBgSqr[0];
-                        jj = true;
+                        altBg = true;
                     }
                     else
                     {
                         arSqr[i, j].GetComponent<Image>().sprite = spBgSqr[1];
-                        jj = false;
+                        altBg = false;
                     }
                     // The first 50 cells each add one projectile and one smoke object, giving
                     // pools of 50.
@@ -389,18 +389,18 @@ public class GameMixLine : MonoBehaviour
         int id = Random.Range(minId, maxId);
         if (arTiLe[Random.Range(0, 10)] > 0)
         {
-            int x = arIdDB[Random.Range(0, 8)];
+            int idDB = arIdDB[Random.Range(0, 8)];
             // Rocks are limited to fewer than 7 here, and at most one bomb is on the board at a
             // time.
-            if (maxId > 5 && x == 9 && Rock < 7 && !fisYD)
+            if (maxId > 5 && idDB == 9 && Rock < 7 && !fisYD)
             {
-                id = x;
+                id = idDB;
                 Rock++;
                 fisYD = true;
             }
-            if (maxId > 6 && x == 10 && Bom < 1 && Rock < 42 && !fisYD)
+            if (maxId > 6 && idDB == 10 && Bom < 1 && Rock < 42 && !fisYD)
             {
-                id = x;
+                id = idDB;
                 Bom++;
                 fisYD = true;
             }
@@ -541,18 +541,18 @@ public class GameMixLine : MonoBehaviour
             // out.
             if (agan && !ampg && ij > 1)
             {
-                int ca = 0;
-                float geti = arDc[0];
+                int iMin = 0;
+                float dcMin = arDc[0];
                 for (int i = 1; i < ij; i++)
                 {
-                    if (arDc[i] < geti)
+                    if (arDc[i] < dcMin)
                     {
-                        geti = arDc[i];
-                        ca = i;
+                        dcMin = arDc[i];
+                        iMin = i;
                     }
                 }
-                x1 = arObj[ca].GetComponent<SqrLineCtr>().X;
-                y1 = arObj[ca].GetComponent<SqrLineCtr>().Y;
+                x1 = arObj[iMin].GetComponent<SqrLineCtr>().X;
+                y1 = arObj[iMin].GetComponent<SqrLineCtr>().Y;
                 ampg = true;
             }
             if (ampg)
@@ -864,8 +864,7 @@ public class GameMixLine : MonoBehaviour
                     }
                     // Rock and bomb hits happen only for merges of more than five pieces while any
                     // rock or bomb is on the board.
-                    bool ckL = Rock > 0 || Bom > 0;
-                    if (arEat.Length > 5 && ckL)
+                    if (arEat.Length > 5 && (Rock > 0 || Bom > 0))
                     {
                         StartCoroutine(checKId(false, 0.3f));
                     }
@@ -882,8 +881,7 @@ public class GameMixLine : MonoBehaviour
                     effBomStar.transform.position = arSqr[x1, y1].transform.position;
                     // The flag passed to the star effect is whether this is the first merge of the
                     // chain.
-                    bool soL = _nCb < 2;
-                    effBomStar.GetComponent<effStarCtr>()._runAnim(soL);
+                    effBomStar.GetComponent<effStarCtr>()._runAnim(_nCb < 2);
                     StartCoroutine(checKId(true, 0.2f));
                 }
             }
@@ -1129,13 +1127,13 @@ public class GameMixLine : MonoBehaviour
             effCombo.SetActive(true);
             effCombo.GetComponent<MeshRenderer>().sortingOrder = 58;
             effCombo.transform.position = box1.transform.position;
-            int tii = 0;
+            int numCoin = 0;
             // An id 7 combo passes a random value of 2 to 4 to the effect.
             if (_id == 7)
             {
-                tii = Random.Range(2, 5);
+                numCoin = Random.Range(2, 5);
             }
-            effCombo.GetComponent<effComboCtr>()._runAnim(sw,tii);
+            effCombo.GetComponent<effComboCtr>()._runAnim(sw,numCoin);
             _nCb = 1;
         }
         else
@@ -1185,17 +1183,17 @@ public class GameMixLine : MonoBehaviour
                 {
                     for (int j = 0; j < 10; j++)
                     {
-                        int ages = arSqr[i, j].GetComponent<SqrLineCtr>().id;
+                        int adid = arSqr[i, j].GetComponent<SqrLineCtr>().id;
                         // Counters are lowered as targets are picked, so only as many rocks and
                         // bombs as Rock and Bom allow are collected.
-                        if (Rock > 0 && arSqr[i, j].GetComponent<SqrLineCtr>().Exist && ages == 9)
+                        if (Rock > 0 && arSqr[i, j].GetComponent<SqrLineCtr>().Exist && adid == 9)
                         {
                             move = true;
                             arAb[ct] = arSqr[i, j];
                             Rock--;
                             ct++;
                         }
-                        if (Bom > 0 && arSqr[i, j].GetComponent<SqrLineCtr>().Exist && ages == 10)
+                        if (Bom > 0 && arSqr[i, j].GetComponent<SqrLineCtr>().Exist && adid == 10)
                         {
                             move = true;
                             arAb[ct] = arSqr[i, j];
@@ -1230,9 +1228,9 @@ public class GameMixLine : MonoBehaviour
         else
         {
             list2.Clear();
-            bool checBom = false;
+            bool foundBom = false;
             // Bomb hits need more than six matched pieces.
-            bool checlBom = arEat.Length > 6 && Bom > 0;
+            bool canBom = arEat.Length > 6 && Bom > 0;
             for (int i = 0; i < 10; i++)
             {
                 for (int j = 0; j < 10; j++)
@@ -1242,9 +1240,9 @@ public class GameMixLine : MonoBehaviour
                     {
                         list2.Add(arSqr[i, j]);
                     }
-                    if (checlBom && arSqr[i, j].GetComponent<SqrLineCtr>().Exist && adid == 10)
+                    if (canBom && arSqr[i, j].GetComponent<SqrLineCtr>().Exist && adid == 10)
                     {
-                        checBom = true;
+                        foundBom = true;
                         // If several bombs are on the board, the last one scanned is the target.
                         ob2 = arSqr[i, j];
                     }
@@ -1252,17 +1250,17 @@ public class GameMixLine : MonoBehaviour
             }
             if (list2.Count > 0)
             {
-                int id = 0;
+                int rockIdx = 0;
                 arHU[0].SetActive(true);
                 arHU[0].transform.position = arSqr[x1, y1].transform.position;
                 move = true;
                 if (list2.Count > 1)
                 {
-                    id = Random.Range(0, list2.Count);
+                    rockIdx = Random.Range(0, list2.Count);
                 }
                 // Flight time follows the Manhattan distance to the target: under 3 cells takes
                 // 0.15 s, under 6 cells 0.25 s, otherwise 0.4 s.
-                int dtx = Mathf.Abs(arSqr[x1, y1].GetComponent<SqrLineCtr>().X - list2[id].GetComponent<SqrLineCtr>().X) + Mathf.Abs(arSqr[x1, y1].GetComponent<SqrLineCtr>().Y - list2[id].GetComponent<SqrLineCtr>().Y);
+                int dtx = Mathf.Abs(arSqr[x1, y1].GetComponent<SqrLineCtr>().X - list2[rockIdx].GetComponent<SqrLineCtr>().X) + Mathf.Abs(arSqr[x1, y1].GetComponent<SqrLineCtr>().Y - list2[rockIdx].GetComponent<SqrLineCtr>().Y);
                 float ag = 0;
                 if (dtx < 3)
                 {
@@ -1279,7 +1277,7 @@ public class GameMixLine : MonoBehaviour
                         ag = 0.4f;
                     }
                 }
-                Tweener tw = arHU[0].transform.DOMove(list2[id].transform.position, ag);
+                Tweener tw = arHU[0].transform.DOMove(list2[rockIdx].transform.position, ag);
                 tw.SetEase(Ease.Linear);
                 tw.OnComplete(() =>
                 {
@@ -1287,14 +1285,14 @@ public class GameMixLine : MonoBehaviour
                     arHU[0].SetActive(false);
                     Rock--;
                     arSmoke[0].SetActive(true);
-                    arSmoke[0].transform.position = list2[id].transform.position;
+                    arSmoke[0].transform.position = list2[rockIdx].transform.position;
                     arSmoke[0].GetComponent<smokeCtr>()._runAnim();
-                    list2[id].GetComponent<SqrLineCtr>().id = 0;
-                    list2[id].GetComponent<SqrLineCtr>().getId(0, false);
-                    PopupCtr2.instan.onUiText(new Vector3(list2[id].transform.position.x, list2[id].transform.position.y + 0.3f, 0), 1);
+                    list2[rockIdx].GetComponent<SqrLineCtr>().id = 0;
+                    list2[rockIdx].GetComponent<SqrLineCtr>().getId(0, false);
+                    PopupCtr2.instan.onUiText(new Vector3(list2[rockIdx].transform.position.x, list2[rockIdx].transform.position.y + 0.3f, 0), 1);
                 });
             }
-            if (checBom && checlBom)
+            if (foundBom && canBom)
             {
                 arHU[1].SetActive(true);
                 arHU[1].transform.position = arSqr[x1, y1].transform.position;
@@ -1381,10 +1379,10 @@ public class GameMixLine : MonoBehaviour
                 }
                 if (dk == 1)
                 {
-                    int ages = arSqr[i, j].GetComponent<SqrLineCtr>().id;
+                    int adid = arSqr[i, j].GetComponent<SqrLineCtr>().id;
                     if (arSqr[i, j].GetComponent<SqrLineCtr>().Exist)
                     {
-                        if (ages < 9 || ages == 11)
+                        if (adid < 9 || adid == 11)
                         {
                             ar[ij] = arSqr[i, j];
                             ij++;
@@ -1708,16 +1706,16 @@ public class GameMixLine : MonoBehaviour
     {
         string _cf = minId + "," + maxId + "," + Creat1 + "," + actNewS;
         // Points still being counted are saved too.
-        int a = Score + more;
+        int tScore = Score + more;
         // Best is stored and posted to the leaderboard only when it beats the stored best.
-        if(a > PlayerPrefs.GetInt(GameLoad._BEST_MIXLINE))
+        if(tScore > PlayerPrefs.GetInt(GameLoad._BEST_MIXLINE))
         {
-            PlayerPrefs.SetInt(GameLoad._BEST_MIXLINE, a);
-            NetworkCtr.AddScoreToLeaderboard("YOUR_LEADERBOARD_ID", a);
+            PlayerPrefs.SetInt(GameLoad._BEST_MIXLINE, tScore);
+            NetworkCtr.AddScoreToLeaderboard("YOUR_LEADERBOARD_ID", tScore);
         }
-        PlayerPrefs.SetInt(GameLoad._SCORE_MIXLINE, a);
+        PlayerPrefs.SetInt(GameLoad._SCORE_MIXLINE, tScore);
         PlayerPrefs.SetString(GameLoad._CONFIG_MIXLINE, _cf);
-        string sss = string.Empty;
+        string saveSqr = string.Empty;
         for (int i = 0; i < 10; i++)
         {
             for (int j = 0; j < 10; j++)
@@ -1731,15 +1729,15 @@ public class GameMixLine : MonoBehaviour
                 // cell has no trailing "-", so Split gives exactly 100 entries.
                 if (i < 9 || j < 9)
                 {
-                    sss = sss + arSqr[i, j].GetComponent<SqrLineCtr>().id + "," + ex + "," + arSqr[i, j].GetComponent<SqrLineCtr>().tiMe + "-";
+                    saveSqr = saveSqr + arSqr[i, j].GetComponent<SqrLineCtr>().id + "," + ex + "," + arSqr[i, j].GetComponent<SqrLineCtr>().tiMe + "-";
                 }
                 else
                 {
-                    sss = sss + arSqr[i, j].GetComponent<SqrLineCtr>().id + "," + ex + "," + arSqr[i, j].GetComponent<SqrLineCtr>().tiMe;
+                    saveSqr = saveSqr + arSqr[i, j].GetComponent<SqrLineCtr>().id + "," + ex + "," + arSqr[i, j].GetComponent<SqrLineCtr>().tiMe;
                 }
             }
         }
-        PlayerPrefs.SetString(GameLoad._ARSQR_MIXLINE, sss);
+        PlayerPrefs.SetString(GameLoad._ARSQR_MIXLINE, saveSqr);
         if (PlayerPrefs.GetInt(GameLoad._FIRST_MIXLINE) == 0)
         {
             PlayerPrefs.SetInt(GameLoad._FIRST_MIXLINE, 1);
