@@ -156,7 +156,7 @@ public class GameMatch3 : MonoBehaviour
             }
             GameLoad.stMove = false;
         }
-        // Right click resets the tile under the cursor to level 0. It looks like a debug aid.
+        // Right click resets the tile under the cursor to level 0.
         if (Input.GetMouseButtonDown(1))
         {
             GameObject oL = FScript._checkLayer(Camera.main.ScreenToWorldPoint(Input.mousePosition), "SQR");
@@ -174,8 +174,8 @@ public class GameMatch3 : MonoBehaviour
     /// <summary>
     /// Builds the grid on the first call. Later calls, with GameLoad.lok true, only re-read arPoSqr
     /// from the tile physically at each position. For direc 2 and 3 the axes are swapped (_w =
-    /// sizeH), so i and j map to screen columns or rows according to direc. Lines 279 to 281
-    /// rewrite X and Y on every call, so these must stay the grid indices used by arPoSqr.
+    /// sizeH), so i and j map to screen columns or rows according to direc. X and Y are set
+    /// again at the end of every pass, so these must stay the grid indices used by arPoSqr.
     /// </summary>
     void creArPoSqr()
     {
@@ -190,7 +190,7 @@ public class GameMatch3 : MonoBehaviour
             _h = sizeW;
         }
         // arTableId holds one "ID,Lev" pair per cell, separated by "-". It is read in i-major
-        // order through dem, so it needs at least _w*_h entries, or line 237 goes out of range.
+        // order through dem, so it needs at least _w*_h entries, or _arBlE[dem] goes out of range.
         string[] _arBlE = arTableId[0].Split(char.Parse("-"));
         int dem = 0;
         arPoSqr = new GameObject[_w, _h];
@@ -252,15 +252,15 @@ public class GameMatch3 : MonoBehaviour
                     // The pools are filled while cells are made: 10 bullet visuals (for the Lev 7
                     // effect, which uses at most 10 because Random.Range(8, 11) tops out at 10)
                     // and 18 half-transparent merge ghosts. arUiGhep has 18 slots, so a match list
-                    // longer than 18 would overflow it at line 634.
-                    if (dem < 10)
+                    // longer than 18 would overflow it in checkEat.
+                    if (dem < arUiBul.Length)
                     {
                         arUiBul[dem] = Instantiate(prUiBulet);
                         arUiBul[dem].transform.SetParent(UiG1.transform.GetChild(2).transform);
                         arUiBul[dem].transform.localScale = Vector3.one;
                         arUiBul[dem].SetActive(false);
                     }
-                    if (dem < 18)
+                    if (dem < arUiGhep.Length)
                     {
                         arUiGhep[dem] = Instantiate(prSqrUi);
                         arUiGhep[dem].transform.SetParent(UiG1.transform.GetChild(2).transform);
@@ -395,11 +395,14 @@ public class GameMatch3 : MonoBehaviour
     }
 
 	/// <summary>
-	/// Animates the swap of ob1 and ob2. moveUp true is a real swap. moveUp false is the swap-back
+	/// Animates the swap of ob1 and ob2. forward true is a real swap. forward false is the swap-back
 	/// after no match was found, or the return after a combo that does not merge.
 	/// </summary>
-	void convertPosSqr(bool moveUp)
+	void convertPosSqr(bool forward)
 	{
+        // Swapping two tiles where one is the colour bomb (ID 7), or a special (Lev 1 to 3 or 5)
+        // meets an ID 8 tile, or two ID 8 tiles meet, takes the combo path below instead of an
+        // ordinary swap-and-match.
         bool kBl = false;
         if ((ob1.GetComponent<SqrMatch3>().ID == 7 || ob2.GetComponent<SqrMatch3>().ID == 7)
                || (ob1.GetComponent<SqrMatch3>().ID == 8 &&  ob2.GetComponent<SqrMatch3>().Lev > 0 && ob2.GetComponent<SqrMatch3>().Lev != 4)
@@ -408,7 +411,7 @@ public class GameMatch3 : MonoBehaviour
             kBl = true;
         }
         // Ordinary swap: the two tile visuals trade places, then the board is re-read and checked
-        // for matches. If checkEat finds nothing it calls back here with moveUp false, which swaps
+        // for matches. If checkEat finds nothing it calls back here with forward false, which swaps
         // them back and returns control.
         if (!kBl)
         {
@@ -419,7 +422,7 @@ public class GameMatch3 : MonoBehaviour
                     ob1.GetComponent<SqrMatch3>().timVaXetSqrUi(true);
                     ob2.GetComponent<SqrMatch3>().timVaXetSqrUi(true);
 
-                    if (moveUp)
+                    if (forward)
                     {
                         eRoi = false;
                         if (ob1.GetComponent<SqrMatch3>().ID == 8 || ob2.GetComponent<SqrMatch3>().ID == 8)
@@ -452,11 +455,11 @@ public class GameMatch3 : MonoBehaviour
         }
         else
         {
-            if ( moveUp ) {
+            if ( forward ) {
                 ob1.GetComponent<SqrMatch3>().obUiSqr.transform.DOMove(ob2.transform.position, .1f).OnComplete(
                () =>
                {
-                // Two ID 8 tiles or two ID 7 tiles only slide and return, through the moveUp false
+                // Two ID 8 tiles or two ID 7 tiles only slide and return, through the forward false
                 // branch. They never merge.
                 if ((ob1.GetComponent<SqrMatch3>().ID == 8 && ob2.GetComponent<SqrMatch3>().ID == 8) || (ob1.GetComponent<SqrMatch3>().ID == 7 && ob2.GetComponent<SqrMatch3>().ID == 7))
                 {
@@ -767,38 +770,38 @@ public class GameMatch3 : MonoBehaviour
     /// Turns the anchor into a special tile by run length. 4 gives Lev 1 or 2, taking turns through
     /// dbom. 5 gives Lev 3. 6 gives Lev 4, shown as ID 8. 7 or more gives Lev 5, shown as ID 7.
     /// </summary>
-    void getCfSqr(GameObject tage,int legg)
+    void getCfSqr(GameObject target,int leng)
     {
-        if (legg == 4)
+        if (leng == 4)
         {
             if (dbom)
             {
-                tage.GetComponent<SqrMatch3>().Lev = 1;
+                target.GetComponent<SqrMatch3>().Lev = 1;
                 dbom = false;
             }
             else
             {
-                tage.GetComponent<SqrMatch3>().Lev = 2;
+                target.GetComponent<SqrMatch3>().Lev = 2;
                 dbom = true;
             }
-            tage.GetComponent<SqrMatch3>().configSqr(tage.GetComponent<SqrMatch3>().ID);
+            target.GetComponent<SqrMatch3>().configSqr(target.GetComponent<SqrMatch3>().ID);
         }
-        if (legg == 5)
+        if (leng == 5)
         {
-            tage.GetComponent<SqrMatch3>().Lev = 3;
-            tage.GetComponent<SqrMatch3>().configSqr(tage.GetComponent<SqrMatch3>().ID);
+            target.GetComponent<SqrMatch3>().Lev = 3;
+            target.GetComponent<SqrMatch3>().configSqr(target.GetComponent<SqrMatch3>().ID);
         }
-        if (legg == 6)
+        if (leng == 6)
         {
-            tage.GetComponent<SqrMatch3>().Lev = 4;
-            tage.GetComponent<SqrMatch3>().configSqr(8);
+            target.GetComponent<SqrMatch3>().Lev = 4;
+            target.GetComponent<SqrMatch3>().configSqr(8);
         }
-        if (legg >= 7)
+        if (leng >= 7)
         {
-            tage.GetComponent<SqrMatch3>().Lev = 5;
-            tage.GetComponent<SqrMatch3>().configSqr(7);
+            target.GetComponent<SqrMatch3>().Lev = 5;
+            target.GetComponent<SqrMatch3>().configSqr(7);
         }
-        for (int i = 0; i < legg; i++)
+        for (int i = 0; i < leng; i++)
         {
             arUiGhep[i].SetActive(false);
         }
@@ -907,9 +910,6 @@ public class GameMatch3 : MonoBehaviour
                     {
                         if (!arPoSqr[listSqrItem[0].GetComponent<SqrMatch3>().X, i].GetComponent<SqrMatch3>().Check)
                         {
-                            // Swapping two tiles where one is the colour bomb (ID 7), or a special
-                            // (Lev 1 to 3 or 5) meets an ID 8 tile, or two ID 8 tiles meet, takes
-                            // the combo path below instead of an ordinary swap-and-match.
                             arPoSqr[listSqrItem[0].GetComponent<SqrMatch3>().X, i].GetComponent<SqrMatch3>().Check = true;
                             listSqrItem.Add(arPoSqr[listSqrItem[0].GetComponent<SqrMatch3>().X, i]);
                         }
@@ -966,13 +966,13 @@ public class GameMatch3 : MonoBehaviour
             // Clears every tile of this colour. Specials of that colour are queued instead of
             // cleared.
             case 5:
-                int sdk = listSqrItem[0].GetComponent<SqrMatch3>().ID;
+                int colorId = listSqrItem[0].GetComponent<SqrMatch3>().ID;
                 eRoi = true;
                 for (int i = 0; i < _w; i++)
                 {
                     for (int j = 0; j < _h; j++)
                     {
-                        if (arPoSqr[i, j].GetComponent<SqrMatch3>().ID == sdk)
+                        if (arPoSqr[i, j].GetComponent<SqrMatch3>().ID == colorId)
                         {
                             if (arPoSqr[i, j].GetComponent<SqrMatch3>().Lev > 0)
                             {
@@ -1010,44 +1010,44 @@ public class GameMatch3 : MonoBehaviour
                 {
                     thd = _w - tuX - 1;
                 }
-                int ssdw,ssww;
-                ssdw = ssww = tuX;
-                int ssfg, ssds;
-                ssfg = ssds = tuY2;
+                int xUp,xDown;
+                xUp = xDown = tuX;
+                int yUp, yDown;
+                yUp = yDown = tuY2;
                 for (int k = 0; k < thd; k++)
                 {
-                    if (ssdw < _w - 1 && ssfg < _h - 1)
+                    if (xUp < _w - 1 && yUp < _h - 1)
                     {
-                        ssdw += 1;
-                        ssfg += 1;
-                        if (arPoSqr[ssdw, ssfg].GetComponent<SqrMatch3>().Lev > 0 && arPoSqr[ssdw, ssfg].GetComponent<SqrMatch3>().Lev != 5)
+                        xUp += 1;
+                        yUp += 1;
+                        if (arPoSqr[xUp, yUp].GetComponent<SqrMatch3>().Lev > 0 && arPoSqr[xUp, yUp].GetComponent<SqrMatch3>().Lev != 5)
                         {
-                            if (!arPoSqr[ssdw, ssfg].GetComponent<SqrMatch3>().Check)
+                            if (!arPoSqr[xUp, yUp].GetComponent<SqrMatch3>().Check)
                             {
-                                arPoSqr[ssdw, ssfg].GetComponent<SqrMatch3>().Check = true;
-                                listSqrItem.Add(arPoSqr[ssdw, ssfg]);
+                                arPoSqr[xUp, yUp].GetComponent<SqrMatch3>().Check = true;
+                                listSqrItem.Add(arPoSqr[xUp, yUp]);
                             }
                         }
                         else
                         {
-                            arPoSqr[ssdw, ssfg].GetComponent<SqrMatch3>().configSqr(0);
+                            arPoSqr[xUp, yUp].GetComponent<SqrMatch3>().configSqr(0);
                         }
                     }
-                    if (ssww < _w - 1 && ssds > 0)
+                    if (xDown < _w - 1 && yDown > 0)
                     {
-                        ssww += 1;
-                        ssds -= 1;
-                        if (arPoSqr[ssww, ssds].GetComponent<SqrMatch3>().Lev > 0 && arPoSqr[ssww, ssds].GetComponent<SqrMatch3>().Lev != 5)
+                        xDown += 1;
+                        yDown -= 1;
+                        if (arPoSqr[xDown, yDown].GetComponent<SqrMatch3>().Lev > 0 && arPoSqr[xDown, yDown].GetComponent<SqrMatch3>().Lev != 5)
                         {
-                            if (!arPoSqr[ssww, ssds].GetComponent<SqrMatch3>().Check)
+                            if (!arPoSqr[xDown, yDown].GetComponent<SqrMatch3>().Check)
                             {
-                                arPoSqr[ssww, ssds].GetComponent<SqrMatch3>().Check = true;
-                                listSqrItem.Add(arPoSqr[ssww, ssds]);
+                                arPoSqr[xDown, yDown].GetComponent<SqrMatch3>().Check = true;
+                                listSqrItem.Add(arPoSqr[xDown, yDown]);
                             }
                         }
                         else
                         {
-                            arPoSqr[ssww, ssds].GetComponent<SqrMatch3>().configSqr(0);
+                            arPoSqr[xDown, yDown].GetComponent<SqrMatch3>().configSqr(0);
                         }
                     }
                 }
@@ -1055,42 +1055,42 @@ public class GameMatch3 : MonoBehaviour
                 {
                     thd2 = tuX + 1;
                 }
-                ssdw = ssww = tuX;
-                ssfg = ssds = tuY2;
+                xUp = xDown = tuX;
+                yUp = yDown = tuY2;
                 for (int k = 0; k < thd2 ; k++)
                 {
-                    if (ssdw > 0 && ssfg < _h - 1)
+                    if (xUp > 0 && yUp < _h - 1)
                     {
-                        ssdw -= 1;
-                        ssfg += 1;
-                        if (arPoSqr[ssdw, ssfg].GetComponent<SqrMatch3>().Lev > 0 && arPoSqr[ssdw, ssfg].GetComponent<SqrMatch3>().Lev != 5)
+                        xUp -= 1;
+                        yUp += 1;
+                        if (arPoSqr[xUp, yUp].GetComponent<SqrMatch3>().Lev > 0 && arPoSqr[xUp, yUp].GetComponent<SqrMatch3>().Lev != 5)
                         {
-                            if (!arPoSqr[ssdw, ssfg].GetComponent<SqrMatch3>().Check)
+                            if (!arPoSqr[xUp, yUp].GetComponent<SqrMatch3>().Check)
                             {
-                                arPoSqr[ssdw, ssfg].GetComponent<SqrMatch3>().Check = true;
-                                listSqrItem.Add(arPoSqr[ssdw, ssfg]);
+                                arPoSqr[xUp, yUp].GetComponent<SqrMatch3>().Check = true;
+                                listSqrItem.Add(arPoSqr[xUp, yUp]);
                             }
                         }
                         else
                         {
-                            arPoSqr[ssdw, ssfg].GetComponent<SqrMatch3>().configSqr(0);
+                            arPoSqr[xUp, yUp].GetComponent<SqrMatch3>().configSqr(0);
                         }
                     }
-                    if (ssww > 0 && ssds > 0)
+                    if (xDown > 0 && yDown > 0)
                     {
-                        ssww -= 1;
-                        ssds -= 1;
-                        if (arPoSqr[ssww, ssds].GetComponent<SqrMatch3>().Lev > 0 && arPoSqr[ssww, ssds].GetComponent<SqrMatch3>().Lev != 5)
+                        xDown -= 1;
+                        yDown -= 1;
+                        if (arPoSqr[xDown, yDown].GetComponent<SqrMatch3>().Lev > 0 && arPoSqr[xDown, yDown].GetComponent<SqrMatch3>().Lev != 5)
                         {
-                            if (!arPoSqr[ssww, ssds].GetComponent<SqrMatch3>().Check)
+                            if (!arPoSqr[xDown, yDown].GetComponent<SqrMatch3>().Check)
                             {
-                                arPoSqr[ssww, ssds].GetComponent<SqrMatch3>().Check = true;
-                                listSqrItem.Add(arPoSqr[ssww, ssds]);
+                                arPoSqr[xDown, yDown].GetComponent<SqrMatch3>().Check = true;
+                                listSqrItem.Add(arPoSqr[xDown, yDown]);
                             }
                         }
                         else
                         {
-                            arPoSqr[ssww, ssds].GetComponent<SqrMatch3>().configSqr(0);
+                            arPoSqr[xDown, yDown].GetComponent<SqrMatch3>().configSqr(0);
                         }
                     }
                 }
@@ -1130,8 +1130,9 @@ public class GameMatch3 : MonoBehaviour
                 break;
             // Clears 3x3, then fires 8 to 10 bullets at random plain tiles. Each one becomes a
             // random special, drawn from arItemNo, where Lev 4 also gets ID 8. The chain then goes
-            // on through callChNo after the tweens, not at line 1137. This needs at least _roo
-            // plain tiles on the board, or abb[i] goes out of range.
+            // on through callChNo after the tweens, not by the offUiSqr call after the switch.
+            // This needs at least nBullet plain tiles on the board, or arTarget[i] goes out of
+            // range.
             case 7:
                 // 5 item ma lap lai bom to tron man hinh
                 eRoi = true;
@@ -1171,48 +1172,48 @@ public class GameMatch3 : MonoBehaviour
                         }
                     }
                 }
-                GameObject[] abb = new GameObject[_w * _h];
-                int tutl = 0;
+                GameObject[] arTarget = new GameObject[_w * _h];
+                int nTarget = 0;
                 for (int s = 0; s < _w; s++)
                 {
                     for (int g = 0; g < _h; g++)
                     {
                         if (!arPoSqr[s, g].GetComponent<SqrMatch3>().UseOk && !(arPoSqr[s, g].GetComponent<SqrMatch3>().Lev > 0) && arPoSqr[s, g].GetComponent<SqrMatch3>().ID > 0)
                         {
-                            abb[tutl] = arPoSqr[s, g];
-                            tutl++;
+                            arTarget[nTarget] = arPoSqr[s, g];
+                            nTarget++;
                         }
                     }
                 }
-                abb = FScript.removeArrNull(abb);
-                FScript.ShuffleArray(abb);
-                int _roo = Random.Range(8, 11);
-                int _efg = 0;
-                for (int i = 0; i < _roo; i++)
+                arTarget = FScript.removeArrNull(arTarget);
+                FScript.ShuffleArray(arTarget);
+                int nBullet = Random.Range(8, 11);
+                int nFlying = 0;
+                for (int i = 0; i < nBullet; i++)
                 {
-                    _efg += 1;
+                    nFlying += 1;
                     arUiBul[i].SetActive(true);
                     arUiBul[i].transform.position = listSqrItem[0].transform.position;
-                    arUiBul[i].transform.DOMove(abb[i].transform.position, 1f).OnComplete(
+                    arUiBul[i].transform.DOMove(arTarget[i].transform.position, 1f).OnComplete(
                         () =>
                         {
-                            _efg -= 1;
-                            if (_efg <= 0)
+                            nFlying -= 1;
+                            if (nFlying <= 0)
                             {
                                 foreach (GameObject item in arUiBul)
                                 {
                                     item.SetActive(false);
                                 }
-                                for (int j = 0; j < _roo; j++)
+                                for (int j = 0; j < nBullet; j++)
                                 {
-                                    abb[j].GetComponent<SqrMatch3>().Lev = arItemNo[Random.Range(0, 8)];
-                                    if (abb[j].GetComponent<SqrMatch3>().Lev == 4)
+                                    arTarget[j].GetComponent<SqrMatch3>().Lev = arItemNo[Random.Range(0, arItemNo.Length)];
+                                    if (arTarget[j].GetComponent<SqrMatch3>().Lev == 4)
                                     {
-                                        abb[j].GetComponent<SqrMatch3>().ID = 8;
+                                        arTarget[j].GetComponent<SqrMatch3>().ID = 8;
                                     }
-                                    abb[j].GetComponent<SqrMatch3>().Check = true;
-                                    abb[j].GetComponent<SqrMatch3>().configSqr(abb[j].GetComponent<SqrMatch3>().ID);
-                                    listSqrItem.Add(abb[j]);
+                                    arTarget[j].GetComponent<SqrMatch3>().Check = true;
+                                    arTarget[j].GetComponent<SqrMatch3>().configSqr(arTarget[j].GetComponent<SqrMatch3>().ID);
+                                    listSqrItem.Add(arTarget[j]);
                                 }
                                 Invoke("callChNo", .3f);
                             }
@@ -1270,42 +1271,42 @@ public class GameMatch3 : MonoBehaviour
     {
         GameObject[] ar2 = arUiSqrNull();
         int dem = 0, tt = 0;
-        bool sfg = false;
+        bool anyGap = false;
         for (int i = 0; i < _w; i++)
         {
-            bool sbc = false;
+            bool gap = false;
             int _pos = 0;
-            int _le = 0;
-			int _wd = 0;
+            int nDrop = 0;
+			int nGap = 0;
             GameObject[] _arr = new GameObject[_h];
             for (int j = 0; j < _h; j++)
             {
                 if (!arPoSqr[i, j].GetComponent<SqrMatch3>().obUiSqr)
                 {
-					_wd += 1;
-                    if (!sbc)
+					nGap += 1;
+                    if (!gap)
                     {
                         _pos = j;
-                        sbc = true;
-                        sfg = true;
+                        gap = true;
+                        anyGap = true;
                     }
                 }
-                else if (sbc)
+                else if (gap)
                 {
-                    _arr[_le] = arPoSqr[i, j].GetComponent<SqrMatch3>().obUiSqr;
+                    _arr[nDrop] = arPoSqr[i, j].GetComponent<SqrMatch3>().obUiSqr;
                     arPoSqr[i, j].GetComponent<SqrMatch3>().ID = 0;
                     arPoSqr[i, j].GetComponent<SqrMatch3>().Lev = 0;
                     arPoSqr[i, j].GetComponent<SqrMatch3>().LevBg = 0;
                     arPoSqr[i, j].GetComponent<SqrMatch3>().obUiSqr = null;
-                    _le += 1;
+                    nDrop += 1;
                 }
             }
-            if (sbc)
+            if (gap)
             {
-                for (int j = 0; j < _wd; j++)
+                for (int j = 0; j < nGap; j++)
                 {
 					// The upper bound of Random.Range for ints is exclusive, so this gives 1 to 6.
-					int _xxx = UnityEngine.Random.Range (1, 7);
+					int newId = UnityEngine.Random.Range (1, 7);
                     if (direc == 0)
                     {
                         ar2[tt].transform.position = new Vector2(arPoSqr[i, 0].transform.position.x, boxSqr.transform.position.y + 8f + j * space);
@@ -1322,13 +1323,13 @@ public class GameMatch3 : MonoBehaviour
                     {
                         ar2[tt].transform.position = new Vector2(boxSqr.transform.position.x - 5f - j * space, arPoSqr[i, 0].transform.position.y);
                     }
-                    ar2[tt].GetComponent<imMatch3>().getUiID(_xxx, 0);
+                    ar2[tt].GetComponent<imMatch3>().getUiID(newId, 0);
                     ar2[tt].transform.GetChild(1).gameObject.SetActive(false);
-                    _arr[_le] = ar2[tt];
+                    _arr[nDrop] = ar2[tt];
                     tt++;
-                    _le++;
+                    nDrop++;
                 }
-                for (int j = 0; j < _le; j++)
+                for (int j = 0; j < nDrop; j++)
                 {
                     dem += 1;
                     arPoSqr[i, _pos].GetComponent<SqrMatch3>().ID = _arr[j].GetComponent<imMatch3>()._ID;
@@ -1348,7 +1349,7 @@ public class GameMatch3 : MonoBehaviour
 
             }
         }
-        if (!sfg)
+        if (!anyGap)
         {
             StartCoroutine(checkEat(0.2f, false));
         }
