@@ -631,8 +631,7 @@ public class GamePuzzle : MonoBehaviour {
         {
             for (int j = 0; j < sz; j++)
             {
-                // hbg appears to mark cells whose hint is already shown, so those cells are
-                // skipped.
+                // hbg marks cells whose hint is already shown, so those cells are skipped.
                 if (arSQR[i, j].activeInHierarchy && !arSQR[i, j].GetComponent<SqrCtr>().hbg && arSQR[i, j].GetComponent<SqrCtr>().COL == nt)
                 {
 

@@ -8,8 +8,8 @@ using DG.Tweening;
 
 
 /// <summary>
-/// One cell of the mix-line board. Per the code: id 1..10 draw from imSqr, 10 shows a countdown, 11
-/// is drawn by monsterCtr, and 12 uses spBgSqr[2].
+/// One cell of the mix-line board: id 1..10 draw from imSqr, 10 shows a countdown, 11 is drawn by
+/// monsterCtr, and 12 uses spBgSqr[2].
 /// </summary>
 public class SqrLineCtr : MonoBehaviour {
 

@@ -260,7 +260,7 @@ namespace Tests
             Assert.Equal("Menu", Play.SceneName);
         }
 
-        // Level editor (issue 5).
+        // Level editor.
 
         static void Edit()
         {
