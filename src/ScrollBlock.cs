@@ -74,7 +74,7 @@ public class ScrollBlock : MonoBehaviour {
 				}
 			}
 
-			GameObject lv = Instantiate(prLvUI,new Vector3(Host.transform.position.x,Host.transform.position.y,Host.transform.position.z),Quaternion.identity);
+			GameObject lv = Instantiate(prLvUI,Host.transform.position,Quaternion.identity);
            	lv.transform.SetParent(Host.transform);
            	lv.transform.localScale = Vector3.one;
 
