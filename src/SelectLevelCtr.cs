@@ -117,8 +117,7 @@ public class SelectLevelCtr : MonoBehaviour
 
 		nMax = GameLoad.arLevelGame[lvBt].arLevel.Length;//mang lv bàn game
 
-		// lastPage is the index of the last page. For example, nMax=40 gives pages 0..2, with one page
-		// dot each.
+		// For example, nMax=40 gives pages 0..2, with one page dot each.
 		lastPage = (nMax - 1) / 16;//tính số trang
 
 		nOpen = arStatusLv.Length;//số lv hộp
